@@ -1,0 +1,74 @@
+using System;
+using System.Reflection;
+using log4net;
+
+namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
+{
+    internal sealed partial class RestApiModel
+    {
+        private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        #region Event(s)
+
+        /// <summary>
+        /// Subscriptions are stored in gw and passed on to each new request.
+        /// </summary>
+        public event EventHandler BalancerInfoGetReceiving
+        {
+            add { gw += value; }
+            remove { gw -= value; }
+        }
+
+        public event EventHandler<Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Balancer.BalancerInfoGetEventArgs> BalancerInfoGetReceived
+        {
+            add { gx += value; }
+            remove { gx -= value; }
+        }
+
+        #endregion Event(s)
+
+        #region Request(s)
+
+        #region Get Balancer Info Request
+
+        /// <summary>
+        /// Occurs when sends balancer information request
+        /// </summary>
+        public void BalancerInfoGetRequest()
+        {
+            log.Trace();
+
+            if (gv != null)
+                gv(this, EventArgs.Empty);
+
+            // Each call replaces restBalancerInfoGet, so the received handler deserializes from
+            // the most recent request object.
+            restBalancerInfoGet = new Balancer.BalancerInfoGet(serverData);
+            // Handlers subscribed to BalancerInfoGetReceiving are copied in here, so only those
+            // present at this call get the receiving signal for this request; later subscribers
+            // wait for the next request.
+            restBalancerInfoGet.ResponseReceiving += gw;
+            restBalancerInfoGet.ResponseReceived += OnBalancerInfoGetResponseReceived;
+            restBalancerInfoGet.GetResponseAsync();
+        }
+
+        /// <summary>
+        /// Occurs when balancer information response is completely received
+        /// </summary>
+        /// <param name="sender">Object sender</param>
+        /// <param name="e">Balancer information response received event argument</param>
+        private void OnBalancerInfoGetResponseReceived(object sender, RestApiEventArgs e)
+        {
+            log.Trace();
+
+            // DeserializeResponse runs only when someone listens to BalancerInfoGetReceived, so
+            // without subscribers the response is never turned into data.
+            if (gx != null)
+                gx(this, new Balancer.BalancerInfoGetEventArgs(e) { ResponseData = restBalancerInfoGet.DeserializeResponse() });
+        }
+
+        #endregion Get Balancer Info Request
+
+        #endregion Request(s)
+    }
+}
