@@ -1,6 +1,5 @@
 using System;
 
-using Welravo.JalreTec.ManagementConsole.ServerInformation;
 using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Balancer;
 using Newtonsoft.Json;
 

@@ -8,6 +8,37 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
     {
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
+        /// <summary>
+        /// The server every request of this model goes to.
+        /// </summary>
+        private readonly ServerData serverData;
+
+        // The latest request of each kind; its Received handler reads the answer from here.
+        private Balancer.BalancerBackendsGet restBalancerBackendsGet;
+        private Balancer.BalancerBackendGet restBalancerBackendGet;
+        private Balancer.BalancerBackendsRestartPost restBalancerBackendsRestartPost;
+        private Balancer.BalancerBackendsStopPost restBalancerBackendsStopPost;
+        private Balancer.BalancerBackendsStartPost restBalancerBackendsStartPost;
+        private Balancer.BalancerConnectionsGet restBalancerConnectionsGet;
+        private Balancer.BalancerConnectionsStopPost restBalancerConnectionsStopPost;
+        private Balancer.BalancerSessionsGet restBalancerSessionsGet;
+        private Balancer.BalancerSessionsTableGet restBalancerSessionsTableGet;
+        private Balancer.BalancerStatsGet restBalancerStatsGet;
+        private Balancer.BalancerStatsResetPost restBalancerStatsResetPost;
+        private Balancer.BalancerStatusGet restBalancerStatusGet;
+        private Balancer.BalancerStopPost restBalancerStopPost;
+        private Balancer.BalancerSupportGet restBalancerSupportGet;
+        private Balancer.BalancerInfoGet restBalancerInfoGet;
+
+        // Subscriptions to BalancerInfoGetReceiving and BalancerInfoGetReceived.
+        private EventHandler gw;
+        private EventHandler<Balancer.BalancerInfoGetEventArgs> gx;
+
+        public RestApiModel(ServerData serverData)
+        {
+            this.serverData = serverData;
+        }
+
         #region Event(s)
 
         /// <summary>
@@ -38,8 +69,8 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         {
             log.Trace();
 
-            if (gv != null)
-                gv(this, EventArgs.Empty);
+            if (BalancerInfoGetSending != null)
+                BalancerInfoGetSending(this, EventArgs.Empty);
 
             // Each call replaces restBalancerInfoGet, so the received handler deserializes from
             // the most recent request object.

@@ -1,4 +1,3 @@
-using Welravo.JalreTec.ManagementConsole.JalreTec.Common.Logger;
 
 namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Files
 {

@@ -1,6 +1,5 @@
 using System.Web;
 using Newtonsoft.Json;
-using Welravo.JalreTec.ManagementConsole.JalreTec.Common.Logger;
 
 namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Log
 {

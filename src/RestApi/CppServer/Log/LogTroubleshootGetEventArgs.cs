@@ -1,5 +1,3 @@
-using Welravo.JalreTec.ManagementConsole.JalreTec.Common.Logger;
-using Welravo.JalreTec.ManagementConsole.JalreTec.Common.Logger.LogMessages;
 using Welravo.JalreTec.ManagementConsole.RestApi;
 
 namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Log

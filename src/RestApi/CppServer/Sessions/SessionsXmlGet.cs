@@ -1,4 +1,3 @@
-using Welravo.JalreTec.ManagementConsole.JalreTec.Common.Logger;
 using System.Web;
 using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Log;
 using Newtonsoft.Json;

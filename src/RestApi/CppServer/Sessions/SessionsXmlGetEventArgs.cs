@@ -1,6 +1,4 @@
 using System.Runtime.CompilerServices;
-using Welravo.JalreTec.ManagementConsole.JalreTec.Common.Logger;
-using Welravo.JalreTec.ManagementConsole.JalreTec.Common.Logger.LogMessages;
 
 namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Sessions
 {

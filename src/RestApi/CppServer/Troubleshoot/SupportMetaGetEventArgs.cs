@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Welravo.JalreTec.ManagementConsole.JalreTec.Common.Logger;
 
 namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Troubleshoot
 {

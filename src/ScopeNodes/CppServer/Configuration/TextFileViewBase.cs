@@ -4,7 +4,6 @@ using log4net;
 using Path = System.IO.Path;
 using Welravo.JalreTec.ManagementConsole.RestApi;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.CommonControls;
-using Welravo.JalreTec.ManagementConsole.ScopeNodes.SideCars;
 
 namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Configuration
 {

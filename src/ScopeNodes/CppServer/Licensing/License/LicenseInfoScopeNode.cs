@@ -1,5 +1,5 @@
 using log4net;
-using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Licensing.LicensingGet;
+using static Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Licensing.LicensingGet;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.CommonControls;
 using System;
 using System.Reflection;

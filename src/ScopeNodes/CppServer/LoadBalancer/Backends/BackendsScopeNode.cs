@@ -1,5 +1,4 @@
 using Welravo.JalreTec.ManagementConsole.RestApi;
-using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Backend;
 using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Balancer;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.Backends.Backend;
 

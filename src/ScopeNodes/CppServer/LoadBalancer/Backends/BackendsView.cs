@@ -1,6 +1,5 @@
 using log4net;
 using Microsoft.ManagementConsole;
-using Welravo.JalreTec.AsyncEngine;
 using System.Reflection;
 
 namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.Backends

@@ -1,6 +1,5 @@
 using log4net;
 using Microsoft.ManagementConsole;
-using Welravo.JalreTec.ManagementConsole.JalreTec.Common.Logger;
 using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Balancer;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.CommonControls;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.ProductInfo;

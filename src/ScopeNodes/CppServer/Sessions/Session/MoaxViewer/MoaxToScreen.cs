@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using LegacySnapIn.Wrq.Profiles8;
 
 namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Session.MoaxViewer
 {
@@ -43,10 +44,10 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
 
             return new FieldModel(x: moaxField.area.position.x + deltaX,
                                   y: moaxField.area.position.y + deltaY,
-                                  width: moaxField.area.size.cx,
-                                  height: moaxField.area.size.cy,
-                                  text: moaxField.value,
-                                  format: displayFormat);
+                                  cx: moaxField.area.size.cx,
+                                  cy: moaxField.area.size.cy,
+                                  value: moaxField.value,
+                                  fieldFormat: displayFormat);
         }
 
         public static Color ToSystemColor(this SingleColorType moaxColor)
@@ -65,7 +66,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
                 Foreground = moaxScreen.default_color?.foreground.ToSystemColor(),
                 Background = moaxScreen.default_color?.background.ToSystemColor()
             };
-            var screenModel = new ScreenModel(width: moaxScreen.size.cx, height: moaxScreen.size.cy + infoLines, default_format: displayFormat);
+            var screenModel = new ScreenModel(cx: moaxScreen.size.cx, cy: moaxScreen.size.cy + infoLines, defaultFormat: displayFormat);
 
             // Assumes moaxScreen.field has at least one element, otherwise indexing throws.
             if (moaxScreen.field[0].field1 != null)
