@@ -46,6 +46,19 @@ namespace Welravo.JalreTec.ManagementConsole
             IsModified = false;
         }
 
+        protected override void OnShutdown(AsyncStatus status)
+        {
+            log.Trace();
+            foreach (var child in rootNode.Children)
+            {
+                var node = child as ScopeNodeBase;
+                if (node != null)
+                {
+                    node.Shutdown();
+                }
+            }
+        }
+
         protected override byte[] OnSaveCustomData(SyncStatus status)
         {
             log.Trace();

@@ -59,6 +59,23 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes
         }
 
         /// <summary>
+        /// The node is going away, with its server or the console: each node of the subtree
+        /// releases what it holds on the server.
+        /// </summary>
+        public virtual void Shutdown()
+        {
+            log.Trace();
+            foreach (var child in Children)
+            {
+                var node = child as ScopeNodeBase;
+                if (node != null)
+                {
+                    node.Shutdown();
+                }
+            }
+        }
+
+        /// <summary>
         /// Shows that a request is under way.
         /// </summary>
         protected void OnRequestSending(object sender, EventArgs e)

@@ -11,6 +11,15 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Server
     internal sealed partial class ServerScopeNode
     {
         /// <summary>
+        /// The server answered the balancer status request: it is a load balancer. Sets the
+        /// balancer's view, actions and children.
+        /// </summary>
+        private void ShowAsLoadBalancer()
+        {
+            AddLoadBalancerChildren();
+        }
+
+        /// <summary>
         /// Adds the children of a load balancer.
         /// </summary>
         private void AddLoadBalancerChildren()
