@@ -42,6 +42,15 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes
             log.Trace();
         }
 
+        /// <summary>
+        /// Expanding a node fetches what its children show.
+        /// </summary>
+        protected override void OnExpand(AsyncStatus status)
+        {
+            log.Trace();
+            Refresh();
+        }
+
         protected override void OnRefresh(AsyncStatus status)
         {
             log.Trace();
