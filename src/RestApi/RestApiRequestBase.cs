@@ -222,6 +222,11 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi
             {
                 received(this, new RestApiEventArgs(this));
             }
+            // A body nobody read keeps its connection: two of them block the server's next requests.
+            if (Response != null)
+            {
+                Response.Close();
+            }
             if (IsServerGone())
             {
                 serverData.OnOffline();

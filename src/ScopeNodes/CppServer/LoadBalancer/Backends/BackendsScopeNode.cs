@@ -144,8 +144,17 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.B
             if (dialog.ShowDialog() == DialogResult.OK)
             {
                 // Only sent when the dialog returns OK; cancelling sends nothing.
-                model.BalancerBackendsStartPostRequest(dialog.BackendEid);
+                StartBackend(dialog.BackendEid);
             }
+        }
+
+        /// <summary>
+        /// Asks the balancer to start a backend with this EID: what the Start dialog's OK does.
+        /// </summary>
+        internal void StartBackend(string eid)
+        {
+            log.Trace();
+            model.BalancerBackendsStartPostRequest(eid);
         }
 
         /// <summary>
