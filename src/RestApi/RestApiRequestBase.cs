@@ -49,10 +49,23 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi
         public event EventHandler ResponseReceiving;
         public event EventHandler<RestApiEventArgs> ResponseReceived;
 
+        private HttpWebResponse response;
+
+        // Set when a Received handler takes the answer itself, to read its body as a stream.
+        private bool responseHandedOn;
+
         /// <summary>
         /// The answer of a successful request; its body is left unread for the caller.
         /// </summary>
-        public HttpWebResponse Response { get; private set; }
+        public HttpWebResponse Response
+        {
+            get
+            {
+                responseHandedOn = true;
+                return response;
+            }
+            private set { response = value; }
+        }
 
         public WebException ResponseException { get; private set; }
 
@@ -220,12 +233,15 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi
             var received = ResponseReceived;
             if (received != null)
             {
-                received(this, new RestApiEventArgs(this));
+                var args = new RestApiEventArgs(this);
+                responseHandedOn = false;
+                received(this, args);
             }
-            // A body nobody read keeps its connection: two of them block the server's next requests.
-            if (Response != null)
+            // A body nobody read or took keeps its connection: two of them block the server's
+            // next requests.
+            if (response != null && !responseHandedOn)
             {
-                Response.Close();
+                response.Close();
             }
             if (IsServerGone())
             {
@@ -255,9 +271,9 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi
         /// </summary>
         public string GetResponseText()
         {
-            if (responseText == null && Response != null)
+            if (responseText == null && response != null)
             {
-                using (var reader = new StreamReader(Response.GetResponseStream(), Encoding.UTF8))
+                using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {
                     responseText = reader.ReadToEnd();
                 }
