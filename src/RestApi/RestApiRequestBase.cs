@@ -128,7 +128,8 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi
             {
                 return true;
             }
-            serverData.Certificate = certificate;
+            // A copy: the runtime may release the one it passes once the handshake is over.
+            serverData.Certificate = new X509Certificate2(certificate.GetRawCertData());
             return false;
         }
 
@@ -221,6 +222,12 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi
             if (received != null)
             {
                 received(this, new RestApiEventArgs(this));
+            }
+            // The handlers have read what they need: an answer left open would hold one of the
+            // few connections a host gets, and later requests would wait for it.
+            if (Response != null)
+            {
+                Response.Close();
             }
             if (IsServerGone())
             {
