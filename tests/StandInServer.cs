@@ -4,6 +4,10 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Xunit;
+
+// The tests share the UI message loop and the stand-in servers' ports: one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Welravo.JalreTec.ManagementConsole.Tests
 {

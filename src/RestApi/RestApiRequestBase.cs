@@ -244,12 +244,6 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi
             {
                 response.Close();
             }
-            // The handlers have read what they need: an answer left open would hold one of the
-            // few connections a host gets, and later requests would wait for it.
-            if (Response != null)
-            {
-                Response.Close();
-            }
             if (IsServerGone())
             {
                 serverData.OnOffline();
