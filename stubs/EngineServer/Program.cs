@@ -71,6 +71,7 @@ namespace EngineServer
             string scheme = secure ? "https" : "http";
             var listener = new HttpListener();
             listener.Prefixes.Add(scheme + "://127.0.0.1:" + port + "/");
+            listener.Prefixes.Add(scheme + "://localhost:" + port + "/");
             listener.Start();
             Console.WriteLine("listening on {0}://127.0.0.1:{1} ({2}, {3})", scheme, port, mode, kind);
             while (true)

@@ -522,6 +522,17 @@ namespace Microsoft.ManagementConsole
                     }
 
                     break;
+
+                case NodeChange.Views:
+                    // A node that gets its views late is shown again with them.
+                    views.Remove(node);
+                    if (node == currentNode)
+                    {
+                        ClearView();
+                        ShowNode(node);
+                    }
+
+                    break;
             }
         }
 

@@ -28,8 +28,11 @@ namespace Microsoft.ManagementConsole
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
             Application.ThreadException += OnThreadException;
 
+            WindowsFormsSynchronizationContext.AutoInstall = false;
             using (MainForm form = new MainForm())
             {
+                IntPtr handle = form.Handle;
+                SynchronizationContext.SetSynchronizationContext(new HostSynchronizationContext(form));
                 if (!Start(form, args))
                 {
                     return 1;
@@ -90,11 +93,38 @@ namespace Microsoft.ManagementConsole
             MainForm.ShowError(Form.ActiveForm, "Snap-in error", e.Exception);
         }
 
-        /// <summary>Lets snap-in assemblies bind to this stand-in whatever version they were built against.</summary>
+        /// <summary>
+        /// Lets snap-in assemblies bind to this stand-in whatever version they were built against,
+        /// and finds their other assemblies beside them (as MMC does for a registered snap-in).
+        /// </summary>
         private static Assembly OnAssemblyResolve(object sender, ResolveEventArgs args)
         {
             Assembly self = typeof(Program).Assembly;
-            return new AssemblyName(args.Name).Name == self.GetName().Name ? self : null;
+            string name = new AssemblyName(args.Name).Name;
+            if (name == self.GetName().Name)
+            {
+                return self;
+            }
+
+            foreach (Assembly loaded in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (loaded != self && !loaded.IsDynamic && loaded.GetName().Name == name)
+                {
+                    return loaded;
+                }
+            }
+
+            foreach (Assembly loaded in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                string path = loaded.IsDynamic || string.IsNullOrEmpty(loaded.Location) ? null
+                    : Path.Combine(Path.GetDirectoryName(loaded.Location), name + ".dll");
+                if (path != null && File.Exists(path))
+                {
+                    return Assembly.LoadFrom(path);
+                }
+            }
+
+            return null;
         }
     }
 }

@@ -23,7 +23,8 @@ namespace Microsoft.ManagementConsole
     {
         Text,
         Children,
-        Actions
+        Actions,
+        Views
     }
 
     internal delegate void NodeChangedHandler(ScopeNode node, NodeChange change);
@@ -48,6 +49,7 @@ namespace Microsoft.ManagementConsole
             HideExpandIcon = hideExpandIcon;
             ActionsPaneItems = new ActionsPaneItemCollection(this);
             ViewDescriptions = new ViewDescriptionCollection();
+            ViewDescriptions.Changed = () => Notify(NodeChange.Views);
             SubItemDisplayNames = new SubItemDisplayNameCollection(this);
             Children = new ScopeNodeCollection(this);
         }

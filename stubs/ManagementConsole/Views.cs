@@ -84,6 +84,9 @@ namespace Microsoft.ManagementConsole
 
         public int DefaultIndex { get; set; }
 
+        /// <summary>Tells the owning node that its views changed.</summary>
+        internal System.Action Changed;
+
         public void Add(ViewDescription viewDescription)
         {
             if (viewDescription == null)
@@ -92,11 +95,19 @@ namespace Microsoft.ManagementConsole
             }
 
             items.Add(viewDescription);
+            if (Changed != null)
+            {
+                Changed();
+            }
         }
 
         public void Clear()
         {
             items.Clear();
+            if (Changed != null)
+            {
+                Changed();
+            }
         }
     }
 
