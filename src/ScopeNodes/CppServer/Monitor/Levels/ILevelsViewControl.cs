@@ -3,7 +3,10 @@ using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Log;
 
 namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Levels
 {
-    // SKELETON: to be filled.
+    /// <summary>
+    /// The control of a LevelsView: it sends its requests through View and gets the answers
+    /// from it.
+    /// </summary>
     internal interface ILevelsViewControl
     {
         LevelsView View { get; set; }
