@@ -217,6 +217,11 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
         {
             log.Trace();
 
+            // A running download stops at its next read (bgw_DoWork checks CancellationPending).
+            if (bgw != null && bgw.IsBusy) {
+                bgw.CancelAsync();
+            }
+
             // DialogResult is set before Close so the caller of ShowDialog gets Cancel.
             this.DialogResult = DialogResult.Cancel;
             this.Close();

@@ -173,7 +173,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
 
             // The wrapper div sets the screen's default colors; each run only overrides what
             // differs.
-            output.Append("<div style=\"font - family: DejaVu Sans Mono, Bitstream Vera Sans Mono, monospace; font size: 10pt;");
+            output.Append("<div style=\"font-family: DejaVu Sans Mono, Bitstream Vera Sans Mono, monospace; font-size: 10pt;");
             output.Append(defaultFormat.Background.Value.FormatHtml("background") + ";");
             output.AppendLine(defaultFormat.Foreground.Value.FormatHtml("color") + ";\"/>");
 
