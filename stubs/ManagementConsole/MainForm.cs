@@ -25,6 +25,7 @@ namespace Microsoft.ManagementConsole
 
         private readonly Dictionary<ScopeNode, TreeNode> treeNodes = new Dictionary<ScopeNode, TreeNode>();
         private readonly Dictionary<ScopeNode, View> views = new Dictionary<ScopeNode, View>();
+        private readonly Dictionary<ScopeNode, int> viewChoices = new Dictionary<ScopeNode, int>();
         private readonly Dictionary<View, ListView> listViews = new Dictionary<View, ListView>();
 
         private SnapInBase snapIn;
@@ -583,7 +584,13 @@ namespace Microsoft.ManagementConsole
             View view;
             if (!views.TryGetValue(node, out view))
             {
-                Guard(() => view = SnapInHost.CreateView(node));
+                int choice;
+                if (!viewChoices.TryGetValue(node, out choice))
+                {
+                    choice = -1;
+                }
+
+                Guard(() => view = SnapInHost.CreateView(node, choice));
                 if (view == null)
                 {
                     return;
@@ -658,17 +665,18 @@ namespace Microsoft.ManagementConsole
             }
 
             listView.SmallImageList = smallImageList;
-            listView.BeginUpdate();
+            FillListRows(listView, mmcListView);
+            return listView;
+        }
+
+        private static void SyncColumns(ListView listView, MmcListView mmcListView)
+        {
             listView.Columns.Clear();
             for (int i = 0; i < mmcListView.Columns.Count; i++)
             {
                 MmcListViewColumn column = mmcListView.Columns[i];
                 listView.Columns.Add(column.Title ?? string.Empty, column.Width > 0 ? column.Width : 120);
             }
-
-            listView.EndUpdate();
-            FillListRows(listView, mmcListView);
-            return listView;
         }
 
         private void RefreshListRows()
@@ -693,6 +701,8 @@ namespace Microsoft.ManagementConsole
             }
 
             listView.BeginUpdate();
+            // A view may set its columns when its data arrives.
+            SyncColumns(listView, mmcListView);
             listView.Items.Clear();
             if (!exclude && mmcListView.ScopeNode != null)
             {
@@ -783,6 +793,19 @@ namespace Microsoft.ManagementConsole
                 if ((node.EnabledStandardVerbs & StandardVerbs.Refresh) != 0)
                 {
                     AddActionButton("Refresh", () => SnapInHost.Refresh(node));
+                }
+
+                // A node with several views lets the user pick one, as MMC's View menu does.
+                for (int i = 0; node.ViewDescriptions.Count > 1 && i < node.ViewDescriptions.Count; i++)
+                {
+                    int choice = i;
+                    AddActionButton("View: " + node.ViewDescriptions[i].DisplayName, () =>
+                    {
+                        viewChoices[node] = choice;
+                        views.Remove(node);
+                        ClearView();
+                        ShowNode(node);
+                    });
                 }
             }
 

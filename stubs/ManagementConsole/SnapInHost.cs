@@ -150,7 +150,7 @@ namespace Microsoft.ManagementConsole
         }
 
         /// <summary>Creates and initializes the node's default view; null when it has none.</summary>
-        internal static View CreateView(ScopeNode node)
+        internal static View CreateView(ScopeNode node, int index = -1)
         {
             ViewDescriptionCollection descriptions = node.ViewDescriptions;
             if (descriptions.Count == 0)
@@ -158,7 +158,11 @@ namespace Microsoft.ManagementConsole
                 return null;
             }
 
-            int index = descriptions.DefaultIndex;
+            if (index < 0)
+            {
+                index = descriptions.DefaultIndex;
+            }
+
             if (index < 0 || index >= descriptions.Count)
             {
                 index = 0;
