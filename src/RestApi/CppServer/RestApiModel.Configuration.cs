@@ -1,0 +1,101 @@
+using System;
+using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Engine;
+using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Licensing;
+
+namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
+{
+    internal sealed partial class RestApiModel
+    {
+        private EngineIniGet restEngineIniGet;
+        private EngineIniPut restEngineIniPut;
+        private LicensingGet restLicensingGet;
+
+        #region EngineIniGet
+        public event EventHandler EngineIniGetSending;
+        public event EventHandler EngineIniGetReceiving;
+        public event EventHandler<EngineIniGetEventArgs> EngineIniGetReceived;
+
+        public void EngineIniGetRequest()
+        {
+            log.Trace();
+
+            EventHandler handler = EngineIniGetSending;
+            handler(this, EventArgs.Empty);
+
+            restEngineIniGet = new EngineIniGet(serverData);
+            restEngineIniGet.ResponseReceiving += EngineIniGetReceiving;
+            restEngineIniGet.ResponseReceived += OnEngineIniGetResponseReceived;
+            restEngineIniGet.GetResponseAsync();
+        }
+
+        void OnEngineIniGetResponseReceived(object sender, RestApiEventArgs e)
+        {
+            log.Trace();
+
+            EventHandler<EngineIniGetEventArgs> handler = EngineIniGetReceived;
+            handler(this, new EngineIniGetEventArgs(e) { ResponseData = restEngineIniGet.GetResponseText() });
+        }
+        #endregion // EngineIniGet
+
+        #region EngineIniPut
+        public event EventHandler EngineIniPutSending;
+        public event EventHandler EngineIniPutReceiving;
+        public event EventHandler<RestApiEventArgs> EngineIniPutReceived;
+
+        public void EngineIniPutRequest(string value)
+        {
+            log.Trace();
+
+            EventHandler handler = EngineIniPutSending;
+            handler(this, EventArgs.Empty);
+
+            restEngineIniPut = new EngineIniPut(serverData);
+            restEngineIniPut.SetRequestBody(value);
+            restEngineIniPut.ResponseReceiving += EngineIniPutReceiving;
+            restEngineIniPut.ResponseReceived += OnEngineIniPutResponseReceived;
+            restEngineIniPut.GetResponseAsync();
+        }
+
+        void OnEngineIniPutResponseReceived(object sender, RestApiEventArgs e)
+        {
+            log.Trace();
+
+            EventHandler<RestApiEventArgs> handler = EngineIniPutReceived;
+            handler(this, e);
+            // Nobody reads the answer's body: closing it frees the connection for the next request.
+            var response = ((RestApiRequestBase)sender).Response;
+            if (response != null)
+            {
+                response.Close();
+            }
+        }
+        #endregion // EngineIniPut
+
+        #region LicensingGet
+        public event EventHandler LicensingGetSending;
+        public event EventHandler LicensingGetReceiving;
+        public event EventHandler<LicensingGetEventArgs> LicensingGetReceived;
+
+        public void LicensingGetRequest()
+        {
+            log.Trace();
+
+            EventHandler handler = LicensingGetSending;
+            handler(this, EventArgs.Empty);
+
+            restLicensingGet = new LicensingGet(serverData);
+            restLicensingGet.ResponseReceiving += LicensingGetReceiving;
+            restLicensingGet.ResponseReceived += OnLicensingGetResponseReceived;
+            restLicensingGet.GetResponseAsync();
+        }
+
+        void OnLicensingGetResponseReceived(object sender, RestApiEventArgs e)
+        {
+            log.Trace();
+
+            EventHandler<LicensingGetEventArgs> handler = LicensingGetReceived;
+            handler(this, new LicensingGetEventArgs(e) { ResponseData = restLicensingGet.DeserializeResponse() });
+        }
+        #endregion // LicensingGet
+    }
+}

@@ -1,0 +1,156 @@
+using System;
+using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Files;
+using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Packages;
+
+namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
+{
+    internal sealed partial class RestApiModel
+    {
+        private PackagesGet restPackagesGet;
+        private PackagesInfoGet restPackagesInfoGet;
+        private FilesGet restFilesGet;
+        private FilesHead restFilesHead;
+        private FilesPut restFilesPut;
+
+        #region PackagesGet
+        public event EventHandler PackagesGetSending;
+        public event EventHandler PackagesGetReceiving;
+        public event EventHandler<PackagesGetEventArgs> PackagesGetReceived;
+
+        public void PackagesGetRequest()
+        {
+            log.Trace();
+
+            EventHandler handler = PackagesGetSending;
+            handler(this, EventArgs.Empty);
+
+            restPackagesGet = new PackagesGet(serverData);
+            restPackagesGet.ResponseReceiving += PackagesGetReceiving;
+            restPackagesGet.ResponseReceived += OnPackagesGetResponseReceived;
+            restPackagesGet.GetResponseAsync();
+        }
+
+        void OnPackagesGetResponseReceived(object sender, RestApiEventArgs e)
+        {
+            log.Trace();
+
+            EventHandler<PackagesGetEventArgs> handler = PackagesGetReceived;
+            handler(this, new PackagesGetEventArgs(e) { ResponseData = restPackagesGet.DeserializeResponse() });
+        }
+        #endregion // PackagesGet
+
+        #region PackagesInfoGet
+        public event EventHandler PackagesInfoGetSending;
+        public event EventHandler PackagesInfoGetReceiving;
+        public event EventHandler<PackagesInfoGetEventArgs> PackagesInfoGetReceived;
+
+        public void PackagesInfoGetRequest(int id)
+        {
+            log.Trace();
+
+            EventHandler handler = PackagesInfoGetSending;
+            handler(this, EventArgs.Empty);
+
+            restPackagesInfoGet = new PackagesInfoGet(serverData, id);
+            restPackagesInfoGet.ResponseReceiving += PackagesInfoGetReceiving;
+            restPackagesInfoGet.ResponseReceived += OnPackagesInfoGetResponseReceived;
+            restPackagesInfoGet.GetResponseAsync();
+        }
+
+        void OnPackagesInfoGetResponseReceived(object sender, RestApiEventArgs e)
+        {
+            log.Trace();
+
+            EventHandler<PackagesInfoGetEventArgs> handler = PackagesInfoGetReceived;
+            handler(this, new PackagesInfoGetEventArgs(e) { ResponseData = restPackagesInfoGet.DeserializeResponse() });
+        }
+        #endregion // PackagesInfoGet
+
+        #region FilesGet
+        public event EventHandler FilesGetSending;
+        public event EventHandler FilesGetReceiving;
+        public event EventHandler<FilesGetEventArgs> FilesGetReceived;
+
+        public void FilesGetRequest(string filePath)
+        {
+            log.Trace();
+
+            EventHandler handler = FilesGetSending;
+            handler(this, EventArgs.Empty);
+
+            restFilesGet = new FilesGet(serverData, filePath);
+            restFilesGet.ResponseReceiving += FilesGetReceiving;
+            restFilesGet.ResponseReceived += OnFilesGetResponseReceived;
+            restFilesGet.GetResponseAsync();
+        }
+
+        void OnFilesGetResponseReceived(object sender, RestApiEventArgs e)
+        {
+            log.Trace();
+
+            EventHandler<FilesGetEventArgs> handler = FilesGetReceived;
+            handler(this, new FilesGetEventArgs(e) { Response = restFilesGet.Response });
+        }
+        #endregion // FilesGet
+
+        #region FilesHead
+        public event EventHandler FilesHeadSending;
+        public event EventHandler FilesHeadReceiving;
+        public event EventHandler<FilesHeadEventArgs> FilesHeadReceived;
+
+        public void FilesHeadRequest(string filePath)
+        {
+            log.Trace();
+
+            EventHandler handler = FilesHeadSending;
+            handler(this, EventArgs.Empty);
+
+            restFilesHead = new FilesHead(serverData, filePath);
+            restFilesHead.ResponseReceiving += FilesHeadReceiving;
+            restFilesHead.ResponseReceived += OnFilesHeadResponseReceived;
+            restFilesHead.GetResponseAsync();
+        }
+
+        void OnFilesHeadResponseReceived(object sender, RestApiEventArgs e)
+        {
+            log.Trace();
+
+            EventHandler<FilesHeadEventArgs> handler = FilesHeadReceived;
+            handler(this, new FilesHeadEventArgs(e) { Response = restFilesHead.Response });
+        }
+        #endregion // FilesHead
+
+        #region FilesPut
+        public event EventHandler FilesPutSending;
+        public event EventHandler FilesPutReceiving;
+        public event EventHandler<RestApiEventArgs> FilesPutReceived;
+
+        public void FilesPutRequest(string filePath, byte[] fileData, string contentType)
+        {
+            log.Trace();
+
+            EventHandler handler = FilesPutSending;
+            handler(this, EventArgs.Empty);
+
+            restFilesPut = new FilesPut(serverData, filePath, fileData, contentType);
+            restFilesPut.ResponseReceiving += FilesPutReceiving;
+            restFilesPut.ResponseReceived += OnFilesPutResponseReceived;
+            restFilesPut.GetResponseAsync();
+        }
+
+        void OnFilesPutResponseReceived(object sender, RestApiEventArgs e)
+        {
+            log.Trace();
+
+            EventHandler<RestApiEventArgs> handler = FilesPutReceived;
+            handler(this, e);
+            // Nobody reads the answer's body: closing it frees the connection for the next request.
+            var response = ((RestApiRequestBase)sender).Response;
+            if (response != null)
+            {
+                response.Close();
+            }
+        }
+        #endregion // FilesPut
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using log4net;
+using Microsoft.ManagementConsole;
+using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Licensing;
+using Welravo.JalreTec.ManagementConsole.ScopeNodes.CommonControls;
+
+namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Licensing
+{
+    /// <summary>
+    /// Property view of the server's client and server connection counts.
+    /// </summary>
+    internal sealed class LicensingView : FormView
+    {
+        private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        private PropertyViewControl viewControl;
+
+        protected override void OnInitialize(AsyncStatus status)
+        {
+            log.Trace();
+            base.OnInitialize(status);
+
+            var parentScopeNode = ScopeNode as LicensingScopeNode;
+            viewControl = Control as PropertyViewControl;
+            if (viewControl != null && parentScopeNode != null)
+            {
+                viewControl.Sorting = SortOrder.None;
+                parentScopeNode.LicensingGetReceived += OnLicensingGetReceived;
+                parentScopeNode.Refresh();
+            }
+        }
+
+        private void OnLicensingGetReceived(object sender, LicensingGetEventArgs e)
+        {
+            log.Trace();
+
+            if (e.ExceptionOccured)
+            {
+                MessageBox.Show("Failed to fetch data: " + e.HttpException.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            else if (e.ResponseData == null || e.ResponseData.client_count == null)
+            {
+                log.Error("LicensingGet ResponseData: field 'client_count' is null");
+            }
+            else
+            {
+                viewControl.Clear();
+                foreach (var field in typeof(LicensingGet.JsonClientCount).GetFields())
+                {
+                    viewControl.Add(field.Name.Replace('_', ' '), Convert.ToString(field.GetValue(e.ResponseData.client_count)), false);
+                }
+            }
+        }
+    }
+}
