@@ -15,14 +15,21 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
 {
     public class ConfigurationTests
     {
-        internal static TextViewControl ShowText(ScopeNode node, string loaded)
+        /// <summary>
+        /// Shows the node's view and expands the node, as the console does on selecting it: two
+        /// loads at once.
+        /// </summary>
+        private static TextViewControl ShowText<T>(TextFileScopeNodeBase<T> node, string loaded) where T : RestApiEventArgs, ITextResponse
         {
+            int loads = 0;
+            node.LoadRequestReceived += (s, e) => loads++;
             var text = (TextViewControl)((FormView)SnapInHost.ShowView(node)).Control;
-            Wait.Until(() => text.TextContent.Contains(loaded));
+            SnapInHost.Expand(node);
+            Wait.Until(() => loads == 2 && text.TextContent.Contains(loaded));
             return text;
         }
 
-        internal static void Invoke(ScopeNode node, string action)
+        private static void Invoke(ScopeNode node, string action)
         {
             SnapInHost.InvokeAction(node, node.ActionsPaneItems.Cast<Microsoft.ManagementConsole.Action>().Single(a => a.DisplayName == action));
         }

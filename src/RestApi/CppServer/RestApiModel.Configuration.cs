@@ -33,7 +33,9 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<EngineIniGetEventArgs> handler = EngineIniGetReceived;
-            handler(this, new EngineIniGetEventArgs(e) { ResponseData = restEngineIniGet.GetResponseText() });
+            // Read from sender, not from the field: when two requests of a kind overlap (a node's
+            // expand and its view), each answer is read, and its connection freed, by its own event.
+            handler(this, new EngineIniGetEventArgs(e) { ResponseData = ((EngineIniGet)sender).GetResponseText() });
         }
         #endregion // EngineIniGet
 
@@ -94,7 +96,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<LicensingGetEventArgs> handler = LicensingGetReceived;
-            handler(this, new LicensingGetEventArgs(e) { ResponseData = restLicensingGet.DeserializeResponse() });
+            handler(this, new LicensingGetEventArgs(e) { ResponseData = ((LicensingGet)sender).DeserializeResponse() });
         }
         #endregion // LicensingGet
     }

@@ -35,7 +35,9 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<LogPropertiesGetEventArgs> handler = LogPropertiesGetReceived;
-            handler(this, new LogPropertiesGetEventArgs(e) { ResponseData = restLogPropertiesGet.GetResponseText() });
+            // Read from sender, not from the field: when two requests of a kind overlap (a node's
+            // expand and its view), each answer is read, and its connection freed, by its own event.
+            handler(this, new LogPropertiesGetEventArgs(e) { ResponseData = ((LogPropertiesGet)sender).GetResponseText() });
         }
         #endregion // LogPropertiesGet
 

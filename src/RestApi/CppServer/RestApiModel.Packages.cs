@@ -35,7 +35,9 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<PackagesGetEventArgs> handler = PackagesGetReceived;
-            handler(this, new PackagesGetEventArgs(e) { ResponseData = restPackagesGet.DeserializeResponse() });
+            // Read from sender, not from the field: when two requests of a kind overlap (a node's
+            // expand and its view), each answer is read, and its connection freed, by its own event.
+            handler(this, new PackagesGetEventArgs(e) { ResponseData = ((PackagesGet)sender).DeserializeResponse() });
         }
         #endregion // PackagesGet
 
@@ -62,7 +64,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<PackagesInfoGetEventArgs> handler = PackagesInfoGetReceived;
-            handler(this, new PackagesInfoGetEventArgs(e) { ResponseData = restPackagesInfoGet.DeserializeResponse() });
+            handler(this, new PackagesInfoGetEventArgs(e) { ResponseData = ((PackagesInfoGet)sender).DeserializeResponse() });
         }
         #endregion // PackagesInfoGet
 
@@ -89,7 +91,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<FilesGetEventArgs> handler = FilesGetReceived;
-            handler(this, new FilesGetEventArgs(e) { Response = restFilesGet.Response });
+            handler(this, new FilesGetEventArgs(e) { Response = ((FilesGet)sender).Response });
         }
         #endregion // FilesGet
 
@@ -116,7 +118,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<FilesHeadEventArgs> handler = FilesHeadReceived;
-            handler(this, new FilesHeadEventArgs(e) { Response = restFilesHead.Response });
+            handler(this, new FilesHeadEventArgs(e) { Response = ((FilesHead)sender).Response });
         }
         #endregion // FilesHead
 

@@ -22,6 +22,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CommonControls
                 Multiline = true,
                 ScrollBars = ScrollBars.Both,
                 WordWrap = false,
+                AcceptsReturn = true,
                 AcceptsTab = true,
                 Font = new Font(FontFamily.GenericMonospace, 9F)
             };
