@@ -35,7 +35,9 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<LogPropertiesGetEventArgs> handler = LogPropertiesGetReceived;
-            handler(this, new LogPropertiesGetEventArgs(e) { ResponseData = restLogPropertiesGet.GetResponseText() });
+            // Read from sender, not from the field: when two requests of a kind overlap (a node's
+            // expand and its view), each answer is read, and its connection freed, by its own event.
+            handler(this, new LogPropertiesGetEventArgs(e) { ResponseData = ((LogPropertiesGet)sender).GetResponseText() });
         }
         #endregion // LogPropertiesGet
 
@@ -67,6 +69,12 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
 
             EventHandler<RestApiEventArgs> handler = LogPropertiesPostReceived;
             handler(this, e);
+            // Nobody reads the answer's body: closing it frees the connection for the next request.
+            var response = ((RestApiRequestBase)sender).Response;
+            if (response != null)
+            {
+                response.Close();
+            }
         }
         #endregion // LogPropertiesPost
 
