@@ -69,12 +69,6 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
 
             EventHandler<RestApiEventArgs> handler = LogPropertiesPostReceived;
             handler(this, e);
-            // Nobody reads the answer's body: closing it frees the connection for the next request.
-            var response = ((RestApiRequestBase)sender).Response;
-            if (response != null)
-            {
-                response.Close();
-            }
         }
         #endregion // LogPropertiesPost
 

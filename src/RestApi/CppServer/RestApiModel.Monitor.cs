@@ -37,8 +37,6 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         {
             log.Trace();
 
-            // The answer has no body; reading it frees the connection for the next request.
-            restLogViewerAddPost.GetResponseText();
             EventHandler<RestApiEventArgs> handler = LogViewerAddPostReceived;
             handler(this, e);
         }
@@ -127,8 +125,6 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         {
             log.Trace();
 
-            // The answer has no body; reading it frees the connection for the next request.
-            restLogMonitorLevelPut.GetResponseText();
             EventHandler<RestApiEventArgs> handler = LogMonitorLevelPutReceived;
             handler(this, e);
         }

@@ -161,13 +161,6 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         {
             log.Trace();
 
-            // Nothing is read from the answer: closing it frees its connection, or the next
-            // requests to this server wait for one.
-            if (restLogUserlogConfigPut.Response != null)
-            {
-                restLogUserlogConfigPut.Response.Close();
-            }
-
             EventHandler<RestApiEventArgs> handler = LogUserlogConfigPutReceived;
             handler(this, e);
         }
@@ -259,13 +252,6 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         void OnLogTipRecordingsDeletePutResponseReceived(object sender, RestApiEventArgs e)
         {
             log.Trace();
-
-            // Nothing is read from the answer: closing it frees its connection, or the next
-            // requests to this server wait for one.
-            if (restLogTipRecordingsDeletePut.Response != null)
-            {
-                restLogTipRecordingsDeletePut.Response.Close();
-            }
 
             EventHandler<RestApiEventArgs> handler = LogTipRecordingsDeletePutReceived;
             handler(this, e);
