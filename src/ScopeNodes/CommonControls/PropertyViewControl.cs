@@ -49,6 +49,18 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CommonControls
             listView.Items.Add(item);
         }
 
+        /// <summary>
+        /// Adds one row per public field of an answer, named as the field with '_' shown as ' '.
+        /// </summary>
+        public void AddFields(object data)
+        {
+            log.Trace();
+            foreach (var field in data.GetType().GetFields())
+            {
+                Add(field.Name.Replace('_', ' '), System.Convert.ToString(field.GetValue(data)), false);
+            }
+        }
+
         public void Clear()
         {
             log.Trace();

@@ -1,4 +1,3 @@
-using System;
 using System.Reflection;
 using System.Windows.Forms;
 using log4net;
@@ -47,10 +46,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Licensing
             else
             {
                 viewControl.Clear();
-                foreach (var field in typeof(LicensingGet.JsonClientCount).GetFields())
-                {
-                    viewControl.Add(field.Name.Replace('_', ' '), Convert.ToString(field.GetValue(e.ResponseData.client_count)), false);
-                }
+                viewControl.AddFields(e.ResponseData.client_count);
             }
         }
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Reflection;
 using System.Windows.Forms;
 using log4net;
@@ -24,10 +23,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Licensing.Lice
             if (node != null && viewControl != null)
             {
                 viewControl.Sorting = SortOrder.None;
-                foreach (var field in node.JsonLicenseData.GetType().GetFields())
-                {
-                    viewControl.Add(field.Name.Replace('_', ' '), Convert.ToString(field.GetValue(node.JsonLicenseData)), false);
-                }
+                viewControl.AddFields(node.JsonLicenseData);
             }
         }
     }

@@ -1,4 +1,3 @@
-using System;
 using System.Reflection;
 using System.Windows.Forms;
 using log4net;
@@ -47,10 +46,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Packages.Packa
             else
             {
                 viewControl.Clear();
-                foreach (var field in e.ResponseData.GetType().GetFields())
-                {
-                    viewControl.Add(field.Name.Replace('_', ' '), Convert.ToString(field.GetValue(e.ResponseData)), false);
-                }
+                viewControl.AddFields(e.ResponseData);
             }
         }
     }
