@@ -85,6 +85,18 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes
         }
 
         /// <summary>
+        /// Hands an answer on to the node's own event, when anybody listens.
+        /// </summary>
+        protected void Raise<T>(EventHandler<T> handler, T e) where T : EventArgs
+        {
+            log.Trace();
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        /// <summary>
         /// Shows that a request is under way.
         /// </summary>
         protected void OnRequestSending(object sender, EventArgs e)

@@ -51,21 +51,13 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes
         protected void OnLoadRequestReceived(object sender, T e)
         {
             log.Trace();
-            var handler = LoadRequestReceived;
-            if (handler != null)
-            {
-                handler(this, e);
-            }
+            Raise(LoadRequestReceived, e);
         }
 
         protected void OnSaveRequestReceived(object sender, RestApiEventArgs e)
         {
             log.Trace();
-            var handler = SaveRequestReceived;
-            if (handler != null)
-            {
-                handler(this, e);
-            }
+            Raise(SaveRequestReceived, e);
         }
 
         private void OnSaveClick()

@@ -48,9 +48,9 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Server
             balancerModel.BalancerStatsResetPostReceiving += OnRequestReceiving;
             balancerModel.BalancerSupportGetReceiving += OnRequestReceiving;
 
-            balancerModel.BalancerStatusGetReceived += (s, e) => RaiseLoadBalancerEvent(LoadBalancerStatusReceived, e);
-            balancerModel.BalancerStatsGetReceived += (s, e) => RaiseLoadBalancerEvent(LoadBalancerStatsReceived, e);
-            balancerModel.BalancerSessionsGetReceived += (s, e) => RaiseLoadBalancerEvent(LoadBalancerSessionsReceived, e);
+            balancerModel.BalancerStatusGetReceived += (s, e) => Raise(LoadBalancerStatusReceived, e);
+            balancerModel.BalancerStatsGetReceived += (s, e) => Raise(LoadBalancerStatsReceived, e);
+            balancerModel.BalancerSessionsGetReceived += (s, e) => Raise(LoadBalancerSessionsReceived, e);
             balancerModel.BalancerStopPostReceived += OnLoadBalancerStopPostReceived;
             balancerModel.BalancerStatsResetPostReceived += OnLoadBalancerStatsResetPostReceived;
             balancerModel.BalancerSupportGetReceived += OnLoadBalancerSupportGetReceived;
@@ -102,15 +102,6 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Server
             log.Trace();
             balancerSupportFileName = fileName;
             balancerModel.BalancerSupportGetRequest();
-        }
-
-        private void RaiseLoadBalancerEvent<T>(EventHandler<T> handler, T e) where T : EventArgs
-        {
-            log.Trace();
-            if (handler != null)
-            {
-                handler(this, e);
-            }
         }
 
         private void OnStopLoadBalancerClick()

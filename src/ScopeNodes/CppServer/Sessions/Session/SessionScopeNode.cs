@@ -129,15 +129,6 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
             SubItemDisplayNames.Add(recording == null ? string.Empty : (recording.Value ? "on" : "off"));
         }
 
-        private void Raise<T>(EventHandler<T> handler, T e) where T : EventArgs
-        {
-            log.Trace();
-            if (handler != null)
-            {
-                handler(this, e);
-            }
-        }
-
         private void OnDownloadTipRecordClick()
         {
             log.Trace();
