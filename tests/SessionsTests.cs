@@ -122,23 +122,31 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
         }
 
         [Fact]
-        public void TipRecordDownloadsIntoAZipThatOpens()
+        public void TipRecordDownloadsIntoAZipThatOpensAndFreesItsConnection()
         {
             string bin = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/bin"));
             Environment.SetEnvironmentVariable("PATH", bin + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
-            string path = Path.Combine(Path.GetTempPath(), "tip_" + Guid.NewGuid() + ".zip");
-            var dialog = new TipDowloadDialog(NewServerData(), "S1001");
 
-            // What the dialog does once the user has picked the file.
-            typeof(TipDowloadDialog).GetField("savePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, path);
-            typeof(TipDowloadDialog).GetMethod("StartDownload", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null);
-            Wait.Until(() => dialog.DialogResult == DialogResult.OK);
-
-            using (var zip = ZipFile.OpenRead(path))
+            // A host gets two connections: a download that kept its answer open would stall the third.
+            for (int i = 0; i < 3; i++)
             {
-                Assert.Equal(new[] { "info.json", "screen.xml", "session.log" }, zip.Entries.Select(e => e.FullName).OrderBy(n => n));
+                string path = Path.Combine(Path.GetTempPath(), "tip_" + Guid.NewGuid() + ".zip");
+                var dialog = new TipDowloadDialog(NewServerData(), "S1001");
+
+                // What the dialog does once the user has picked the file.
+                typeof(TipDowloadDialog).GetField("savePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, path);
+                typeof(TipDowloadDialog).GetMethod("StartDownload", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null);
+                Wait.Until(() => dialog.DialogResult == DialogResult.OK);
+
+                using (var zip = ZipFile.OpenRead(path))
+                {
+                    Assert.Equal(new[] { "info.json", "screen.xml", "session.log" }, zip.Entries.Select(e => e.FullName).OrderBy(n => n));
+                }
+                File.Delete(path);
             }
-            File.Delete(path);
+
+            var list = (ListView)((FormView)SnapInHost.ShowView(new SessionScopeNode(NewServerData(), "S1001"))).Control.Controls[0];
+            Wait.Until(() => list.Items.Count > 0);
         }
 
         [Fact]

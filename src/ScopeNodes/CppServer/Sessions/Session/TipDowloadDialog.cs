@@ -344,6 +344,10 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
                 log.ErrorFormat("Exception while writing file \"{0}\": {1}", savePath, ex.Message);
                 MessageBox.Show("Could not to write file " + savePath + ": " + ex.Message, "Writing file error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
+            finally {
+                // the request base leaves a taken response open: free its connection
+                response.Close();
+            }
 
             log.Debug("Download is completed");
         }
