@@ -34,8 +34,8 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
             // Answers come back on this thread, as they do on the console's UI thread.
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             balancer = new ServerScopeNode(server.NewServerData("LB"));
-            // What the server node does once the balancer status request succeeds.
-            typeof(ServerScopeNode).GetMethod("ShowAsLoadBalancer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(balancer, null);
+            SnapInHost.Refresh(balancer);
+            Wait.Until(() => balancer.Children.Count > 0);
         }
 
         public void Dispose()
@@ -115,6 +115,11 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
             Assert.Equal("8", Row(control, "Hardware concurrency"));
             Assert.True(long.Parse(Row(control, "Connections total")) >= 3210);
             Assert.StartsWith("backend engine-1 (1), client 10.0.0.21", Row(control, "S1001-1"));
+
+            // Each request counts: Refresh shows the count grown by the view's own requests.
+            string requests = Row(control, "Requests");
+            SnapInHost.Refresh(balancer);
+            Wait.Until(() => Row(control, "Requests") != requests);
         }
 
         [Fact]

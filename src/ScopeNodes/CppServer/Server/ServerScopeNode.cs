@@ -190,6 +190,10 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Server
                     ShowAsEngine();
                 }
             }
+            else if (e.IsOk)
+            {
+                RefreshLoadBalancer();
+            }
             if (!e.IsOk)
             {
                 RequestStatus();
