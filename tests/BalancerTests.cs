@@ -83,27 +83,6 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
             return backends.Children.Cast<ScopeNode>().Select(n => (long)n.Tag).ToList();
         }
 
-        // Runs the action, which shows a modal form; reads the form when it opens, then closes it.
-        private static T WhileFormShows<T>(System.Action action, Func<Form, T> read)
-        {
-            T result = default(T);
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) =>
-            {
-                var form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal);
-                if (form != null)
-                {
-                    timer.Stop();
-                    result = read(form);
-                    form.Close();
-                }
-            };
-            timer.Start();
-            action();
-            Wait.Until(() => !timer.Enabled);
-            return result;
-        }
-
         [Fact]
         public void BalancerViewShowsStatusStatisticsAndSessions()
         {
@@ -165,8 +144,7 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
         {
             var backends = ExpandedBackends(2);
 
-            string message = WhileFormShows(() => backends.StartBackend("engine-1"),
-                form => form.Text + ": " + form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form));
+            string message = Wait.WhileFormShows(() => backends.StartBackend("engine-1"), Wait.MessageBoxText);
 
             Assert.StartsWith("Start backend: Failed to start a new backend: ", message);
             Assert.Contains("400", message);
@@ -178,7 +156,7 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
         {
             var backends = ExpandedBackends(2);
 
-            var found = WhileFormShows(() => Act(backends, "Find Session"), form =>
+            var found = Wait.WhileFormShows(() => Act(backends, "Find Session"), form =>
             {
                 var list = form.Controls.OfType<ListView>().Single();
                 int all = list.Items.Count;

@@ -52,6 +52,8 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
             return node;
         }
 
+        // Shown, as the console shows a selected node: a failure of an answer still under way when the
+        // test's server stops goes to the view and not to a message box.
         private static View ShownStatus(ScopeNode node)
         {
             var view = SnapInHost.ShowView(node);
@@ -182,6 +184,16 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
         }
 
         [Fact]
+        public void UnreachableServerShowsItsFailure()
+        {
+            // Nothing listens on port 1: the node's first request fails before any view shows.
+            string message = Wait.WhileFormShows(() => Expanded(new ServerData { Name = "Nobody", Hostname = "127.0.0.1", Port = "1" }),
+                Wait.MessageBoxText);
+
+            Assert.StartsWith("Nobody: Server status failed: ", message);
+        }
+
+        [Fact]
         public void TroubleshootingTextGoesToNotepad()
         {
             using (var server = new StandInServer())
@@ -202,6 +214,7 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
             using (var server = new StandInServer())
             {
                 var node = EngineNode(server);
+                ShownStatus(node);
                 var model = new RestApiModel(node.ServerData);
                 RestApi.CppServer.Troubleshoot.SupportMetaGet.JsonResponse meta = null;
                 model.SupportMetaGetSending += (s, e) => { };
@@ -228,9 +241,10 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
             using (var server = new StandInServer("engine", secure: true))
             {
                 var serverData = server.NewServerData(secure: true);
-                // Already warned: no dialog comes up.
+                // Already warned: no warning dialog, only the failure in a message box.
                 serverData.IsCertWarned = true;
-                var node = Expanded(serverData);
+                ServerScopeNode node = null;
+                Wait.WhileFormShows(() => node = Expanded(serverData), Wait.MessageBoxText);
                 Wait.Until(() => serverData.Certificate != null);
                 // Still readable after the handshake, for the warning and the certificate view.
                 Assert.Contains("CN=127.0.0.1", serverData.Certificate.Subject);
@@ -239,6 +253,7 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
                 node.AcceptCertificate();
 
                 Wait.Until(() => node.Children.Count > 0);
+                ShownStatus(node);
                 Assert.True(serverData.IsCertVerified);
             }
         }
@@ -259,6 +274,7 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
                 node.SetCredentials("admin", "secret");
 
                 Wait.Until(() => node.Children.Count > 0);
+                ShownStatus(node);
                 Assert.True(snapIn.IsModified);
                 Assert.Equal("admin", root.ServerList[0].Username);
             }

@@ -334,6 +334,11 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Server
             {
                 handler(this, new ErrorMessageEventArgs { ErrorMessage = text });
             }
+            else
+            {
+                // No status view shows it yet: the node's kind is not known or it is a balancer.
+                MessageBox.Show(text, DisplayName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         private void AskCredentials()
