@@ -102,6 +102,20 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
         }
 
         [Fact]
+        public void OverlappingRequestsEachGetTheirOwnAnswer()
+        {
+            var model = new RestApiModel(server.NewServerData("LB"));
+            var ids = new List<long>();
+            model.BalancerBackendGetReceived += (s, e) => ids.Add(e.ResponseData.backend.id);
+
+            model.BalancerBackendGetRequest("1");
+            model.BalancerBackendGetRequest("2");
+
+            Wait.Until(() => ids.Count == 2);
+            Assert.Equal(new long[] { 1, 2 }, ids.OrderBy(id => id));
+        }
+
+        [Fact]
         public void ResetStatisticsZeroesTheCountersInTheView()
         {
             var control = ((FormView)SnapInHost.ShowView(balancer)).Control;

@@ -23,7 +23,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
 
             // Copying the delegate to a local keeps the invocation list fixed while it is raised.
             EventHandler handler = BalancerSessionsGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             // A new request object is created on every call, and it replaces the previous one held
             // in the field.
@@ -41,9 +41,9 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<BalancerSessionsGetEventArgs> handler = BalancerSessionsGetReceived;
-            // The response is read from the field, not from sender. If another request of this
-            // kind has started since, the field holds that newer request.
-            handler(this, new BalancerSessionsGetEventArgs(e) { ResponseData = restBalancerSessionsGet.DeserializeResponse() });
+            // The response is read from sender, not from the field, which holds the newest
+            // request of this kind.
+            handler?.Invoke(this, new BalancerSessionsGetEventArgs(e) { ResponseData = ((BalancerSessionsGet)sender).DeserializeResponse() });
         }
         #endregion // BalancerSessionsGet
 
@@ -60,7 +60,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = BalancerSessionsTableGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restBalancerSessionsTableGet = new BalancerSessionsTableGet(serverData);
             // The Receiving delegates subscribed right now are copied onto the request. Later
@@ -75,7 +75,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<BalancerSessionsTableGetEventArgs> handler = BalancerSessionsTableGetReceived;
-            handler(this, new BalancerSessionsTableGetEventArgs(e) { ResponseData = restBalancerSessionsTableGet.DeserializeResponse() });
+            handler?.Invoke(this, new BalancerSessionsTableGetEventArgs(e) { ResponseData = ((BalancerSessionsTableGet)sender).DeserializeResponse() });
         }
         #endregion // BalancerSessionsTableGet
 
@@ -92,7 +92,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = BalancerStatsGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restBalancerStatsGet = new BalancerStatsGet(serverData);
             // The delegates subscribed at this moment are captured, as for the other requests.
@@ -106,7 +106,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<BalancerStatsGetEventArgs> handler = BalancerStatsGetReceived;
-            handler(this, new BalancerStatsGetEventArgs(e) { ResponseData = restBalancerStatsGet.DeserializeResponse() });
+            handler?.Invoke(this, new BalancerStatsGetEventArgs(e) { ResponseData = ((BalancerStatsGet)sender).DeserializeResponse() });
         }
         #endregion // BalancerStatsGet
 
@@ -123,7 +123,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = BalancerStatsResetPostSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restBalancerStatsResetPost = new BalancerStatsResetPost(serverData);
             // The delegates subscribed at this moment are captured, as for the other requests.
@@ -139,7 +139,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             EventHandler<RestApiEventArgs> handler = BalancerStatsResetPostReceived;
             // Reset has no response body to read, so subscribers get the original event arguments
             // unchanged.
-            handler(this, e);
+            handler?.Invoke(this, e);
         }
         #endregion // BalancerStatsResetPost
 
@@ -156,7 +156,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = BalancerStatusGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restBalancerStatusGet = new BalancerStatusGet(serverData);
             // The delegates subscribed at this moment are captured, as for the other requests.
@@ -170,7 +170,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<BalancerStatusGetEventArgs> handler = BalancerStatusGetReceived;
-            handler(this, new BalancerStatusGetEventArgs(e) { ResponseData = restBalancerStatusGet.DeserializeResponse() });
+            handler?.Invoke(this, new BalancerStatusGetEventArgs(e) { ResponseData = ((BalancerStatusGet)sender).DeserializeResponse() });
         }
         #endregion // BalancerStatusGet
 
@@ -187,7 +187,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = BalancerStopPostSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restBalancerStopPost = new BalancerStopPost(serverData);
             // The delegates subscribed at this moment are captured, as for the other requests.
@@ -203,7 +203,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             EventHandler<RestApiEventArgs> handler = BalancerStopPostReceived;
             // Stop has no response body to read, so subscribers get the original event arguments
             // unchanged.
-            handler(this, e);
+            handler?.Invoke(this, e);
         }
         #endregion // BalancerStopPost
 
@@ -220,7 +220,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = BalancerSupportGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restBalancerSupportGet = new BalancerSupportGet(serverData);
             // The delegates subscribed at this moment are captured, as for the other requests.
@@ -239,7 +239,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             EventHandler<BalancerSupportGetEventArgs> handler = BalancerSupportGetReceived;
             // Support data is handed on as the raw Response and is not deserialized like the other
             // answers.
-            handler(this, new BalancerSupportGetEventArgs(e) { Response = restBalancerSupportGet.Response });
+            handler?.Invoke(this, new BalancerSupportGetEventArgs(e) { Response = ((BalancerSupportGet)sender).Response });
         }
         #endregion // BalancerSupportGet
 

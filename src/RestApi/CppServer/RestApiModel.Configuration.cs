@@ -20,7 +20,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = EngineIniGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restEngineIniGet = new EngineIniGet(serverData);
             restEngineIniGet.ResponseReceiving += EngineIniGetReceiving;
@@ -35,7 +35,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             EventHandler<EngineIniGetEventArgs> handler = EngineIniGetReceived;
             // Read from sender, not from the field: when two requests of a kind overlap (a node's
             // expand and its view), each answer is read, and its connection freed, by its own event.
-            handler(this, new EngineIniGetEventArgs(e) { ResponseData = ((EngineIniGet)sender).GetResponseText() });
+            handler?.Invoke(this, new EngineIniGetEventArgs(e) { ResponseData = ((EngineIniGet)sender).GetResponseText() });
         }
         #endregion // EngineIniGet
 
@@ -49,7 +49,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = EngineIniPutSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restEngineIniPut = new EngineIniPut(serverData);
             restEngineIniPut.SetRequestBody(value);
@@ -63,7 +63,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<RestApiEventArgs> handler = EngineIniPutReceived;
-            handler(this, e);
+            handler?.Invoke(this, e);
         }
         #endregion // EngineIniPut
 
@@ -77,7 +77,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LicensingGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLicensingGet = new LicensingGet(serverData);
             restLicensingGet.ResponseReceiving += LicensingGetReceiving;
@@ -90,7 +90,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<LicensingGetEventArgs> handler = LicensingGetReceived;
-            handler(this, new LicensingGetEventArgs(e) { ResponseData = ((LicensingGet)sender).DeserializeResponse() });
+            handler?.Invoke(this, new LicensingGetEventArgs(e) { ResponseData = ((LicensingGet)sender).DeserializeResponse() });
         }
         #endregion // LicensingGet
     }

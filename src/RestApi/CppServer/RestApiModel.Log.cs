@@ -22,7 +22,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogPropertiesGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogPropertiesGet = new LogPropertiesGet(serverData);
             restLogPropertiesGet.ResponseReceiving += LogPropertiesGetReceiving;
@@ -37,7 +37,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             EventHandler<LogPropertiesGetEventArgs> handler = LogPropertiesGetReceived;
             // Read from sender, not from the field: when two requests of a kind overlap (a node's
             // expand and its view), each answer is read, and its connection freed, by its own event.
-            handler(this, new LogPropertiesGetEventArgs(e) { ResponseData = ((LogPropertiesGet)sender).GetResponseText() });
+            handler?.Invoke(this, new LogPropertiesGetEventArgs(e) { ResponseData = ((LogPropertiesGet)sender).GetResponseText() });
         }
         #endregion // LogPropertiesGet
 
@@ -54,7 +54,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogPropertiesPostSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogPropertiesPost = new LogPropertiesPost(serverData);
             restLogPropertiesPost.SetRequestBody(value);
@@ -68,7 +68,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<RestApiEventArgs> handler = LogPropertiesPostReceived;
-            handler(this, e);
+            handler?.Invoke(this, e);
         }
         #endregion // LogPropertiesPost
 
@@ -103,7 +103,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<LogTipGetEventArgs> handler = LogTipGetReceived;
-            handler(this, new LogTipGetEventArgs(e) { Response = restLogTipGet.Response });
+            handler?.Invoke(this, new LogTipGetEventArgs(e) { Response = ((LogTipGet)sender).Response });
         }
         #endregion // LogTipGet
     }

@@ -25,7 +25,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogViewerAddPostSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogViewerAddPost = new LogViewerAddPost(serverData, name, port);
             restLogViewerAddPost.ResponseReceiving += LogViewerAddPostReceiving;
@@ -38,7 +38,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<RestApiEventArgs> handler = LogViewerAddPostReceived;
-            handler(this, e);
+            handler?.Invoke(this, e);
         }
         #endregion // LogViewerAddPost
 
@@ -56,12 +56,12 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogViewerRemoveDeleteSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogViewerRemoveDelete = new LogViewerRemoveDelete(serverData, name);
             restLogViewerRemoveDelete.TimeoutInSeconds = 5;
             restLogViewerRemoveDelete.GetResponseSync();
-            LogViewerRemoveDeleteReceiving(restLogViewerRemoveDelete, EventArgs.Empty);
+            LogViewerRemoveDeleteReceiving?.Invoke(restLogViewerRemoveDelete, EventArgs.Empty);
             OnLogViewerRemoveDeleteResponseReceived(restLogViewerRemoveDelete, new RestApiEventArgs(restLogViewerRemoveDelete));
         }
 
@@ -72,7 +72,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             // The answer has no body; reading it frees the connection for the next request.
             restLogViewerRemoveDelete.GetResponseText();
             EventHandler<RestApiEventArgs> handler = LogViewerRemoveDeleteReceived;
-            handler(this, e);
+            handler?.Invoke(this, e);
         }
         #endregion // LogViewerRemoveDelete
 
@@ -86,7 +86,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogMonitorLevelGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogMonitorLevelGet = new LogMonitorLevelGet(serverData);
             restLogMonitorLevelGet.ResponseReceiving += LogMonitorLevelGetReceiving;
@@ -99,7 +99,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<LogMonitorLevelGetEventArgs> handler = LogMonitorLevelGetReceived;
-            handler(this, new LogMonitorLevelGetEventArgs(e) { ResponseData = restLogMonitorLevelGet.DeserializeResponse() });
+            handler?.Invoke(this, new LogMonitorLevelGetEventArgs(e) { ResponseData = ((LogMonitorLevelGet)sender).DeserializeResponse() });
         }
         #endregion // LogMonitorLevelGet
 
@@ -113,7 +113,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogMonitorLevelPutSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogMonitorLevelPut = new LogMonitorLevelPut(serverData, name, level);
             restLogMonitorLevelPut.ResponseReceiving += LogMonitorLevelPutReceiving;
@@ -126,7 +126,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<RestApiEventArgs> handler = LogMonitorLevelPutReceived;
-            handler(this, e);
+            handler?.Invoke(this, e);
         }
         #endregion // LogMonitorLevelPut
 
@@ -140,7 +140,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogLevelValuesGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogLevelValuesGet = new LogLevelValuesGet(serverData);
             restLogLevelValuesGet.ResponseReceiving += LogLevelValuesGetReceiving;
@@ -153,7 +153,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<LogLevelValuesGetEventArgs> handler = LogLevelValuesGetReceived;
-            handler(this, new LogLevelValuesGetEventArgs(e) { ResponseData = restLogLevelValuesGet.DeserializeResponse() });
+            handler?.Invoke(this, new LogLevelValuesGetEventArgs(e) { ResponseData = ((LogLevelValuesGet)sender).DeserializeResponse() });
         }
         #endregion // LogLevelValuesGet
     }

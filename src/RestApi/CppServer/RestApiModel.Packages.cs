@@ -22,7 +22,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = PackagesGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restPackagesGet = new PackagesGet(serverData);
             restPackagesGet.ResponseReceiving += PackagesGetReceiving;
@@ -37,7 +37,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             EventHandler<PackagesGetEventArgs> handler = PackagesGetReceived;
             // Read from sender, not from the field: when two requests of a kind overlap (a node's
             // expand and its view), each answer is read, and its connection freed, by its own event.
-            handler(this, new PackagesGetEventArgs(e) { ResponseData = ((PackagesGet)sender).DeserializeResponse() });
+            handler?.Invoke(this, new PackagesGetEventArgs(e) { ResponseData = ((PackagesGet)sender).DeserializeResponse() });
         }
         #endregion // PackagesGet
 
@@ -51,7 +51,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = PackagesInfoGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restPackagesInfoGet = new PackagesInfoGet(serverData, id);
             restPackagesInfoGet.ResponseReceiving += PackagesInfoGetReceiving;
@@ -64,7 +64,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<PackagesInfoGetEventArgs> handler = PackagesInfoGetReceived;
-            handler(this, new PackagesInfoGetEventArgs(e) { ResponseData = ((PackagesInfoGet)sender).DeserializeResponse() });
+            handler?.Invoke(this, new PackagesInfoGetEventArgs(e) { ResponseData = ((PackagesInfoGet)sender).DeserializeResponse() });
         }
         #endregion // PackagesInfoGet
 
@@ -78,7 +78,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = FilesGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restFilesGet = new FilesGet(serverData, filePath);
             restFilesGet.ResponseReceiving += FilesGetReceiving;
@@ -91,7 +91,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<FilesGetEventArgs> handler = FilesGetReceived;
-            handler(this, new FilesGetEventArgs(e) { Response = ((FilesGet)sender).Response });
+            handler?.Invoke(this, new FilesGetEventArgs(e) { Response = ((FilesGet)sender).Response });
         }
         #endregion // FilesGet
 
@@ -105,7 +105,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = FilesHeadSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restFilesHead = new FilesHead(serverData, filePath);
             restFilesHead.ResponseReceiving += FilesHeadReceiving;
@@ -118,7 +118,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<FilesHeadEventArgs> handler = FilesHeadReceived;
-            handler(this, new FilesHeadEventArgs(e) { Response = ((FilesHead)sender).Response });
+            handler?.Invoke(this, new FilesHeadEventArgs(e) { Response = ((FilesHead)sender).Response });
         }
         #endregion // FilesHead
 
@@ -132,7 +132,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = FilesPutSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restFilesPut = new FilesPut(serverData, filePath, fileData, contentType);
             restFilesPut.ResponseReceiving += FilesPutReceiving;
@@ -145,7 +145,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<RestApiEventArgs> handler = FilesPutReceived;
-            handler(this, e);
+            handler?.Invoke(this, e);
         }
         #endregion // FilesPut
     }

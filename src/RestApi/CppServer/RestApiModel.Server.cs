@@ -30,10 +30,10 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         public void LogStatusGetRequest()
         {
             log.Trace();
-            LogStatusGetSending(this, EventArgs.Empty);
+            LogStatusGetSending?.Invoke(this, EventArgs.Empty);
             restLogStatusGet = new LogStatusGet(serverData);
             restLogStatusGet.ResponseReceiving += LogStatusGetReceiving;
-            restLogStatusGet.ResponseReceived += (s, e) => LogStatusGetReceived(this, new LogStatusGetEventArgs(e) { ResponseData = ((LogStatusGet)s).DeserializeResponse() });
+            restLogStatusGet.ResponseReceived += (s, e) => LogStatusGetReceived?.Invoke(this, new LogStatusGetEventArgs(e) { ResponseData = ((LogStatusGet)s).DeserializeResponse() });
             restLogStatusGet.GetResponseAsync();
         }
         #endregion // LogStatusGet
@@ -46,10 +46,10 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         public void EngineStopPutRequest()
         {
             log.Trace();
-            EngineStopPutSending(this, EventArgs.Empty);
+            EngineStopPutSending?.Invoke(this, EventArgs.Empty);
             restEngineStopPut = new EngineStopPut(serverData);
             restEngineStopPut.ResponseReceiving += EngineStopPutReceiving;
-            restEngineStopPut.ResponseReceived += (s, e) => EngineStopPutReceived(this, e);
+            restEngineStopPut.ResponseReceived += (s, e) => EngineStopPutReceived?.Invoke(this, e);
             restEngineStopPut.GetResponseAsync();
         }
         #endregion // EngineStopPut
@@ -62,10 +62,10 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         public void EngineRestartPutRequest()
         {
             log.Trace();
-            EngineRestartPutSending(this, EventArgs.Empty);
+            EngineRestartPutSending?.Invoke(this, EventArgs.Empty);
             restEngineRestartPut = new EngineRestartPut(serverData);
             restEngineRestartPut.ResponseReceiving += EngineRestartPutReceiving;
-            restEngineRestartPut.ResponseReceived += (s, e) => EngineRestartPutReceived(this, e);
+            restEngineRestartPut.ResponseReceived += (s, e) => EngineRestartPutReceived?.Invoke(this, e);
             restEngineRestartPut.GetResponseAsync();
         }
         #endregion // EngineRestartPut
@@ -78,10 +78,10 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         public void StatsResetPutRequest()
         {
             log.Trace();
-            StatsResetPutSending(this, EventArgs.Empty);
+            StatsResetPutSending?.Invoke(this, EventArgs.Empty);
             restStatsResetPut = new StatsResetPut(serverData);
             restStatsResetPut.ResponseReceiving += StatsResetPutReceiving;
-            restStatsResetPut.ResponseReceived += (s, e) => StatsResetPutReceived(this, e);
+            restStatsResetPut.ResponseReceived += (s, e) => StatsResetPutReceived?.Invoke(this, e);
             restStatsResetPut.GetResponseAsync();
         }
         #endregion // StatsResetPut
@@ -94,10 +94,10 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         public void LogTroubleshootGetRequest()
         {
             log.Trace();
-            LogTroubleshootGetSending(this, EventArgs.Empty);
+            LogTroubleshootGetSending?.Invoke(this, EventArgs.Empty);
             restLogTroubleshootGet = new LogTroubleshootGet(serverData);
             restLogTroubleshootGet.ResponseReceiving += LogTroubleshootGetReceiving;
-            restLogTroubleshootGet.ResponseReceived += (s, e) => LogTroubleshootGetReceived(this, new LogTroubleshootGetEventArgs(e) { ResponseData = ((LogTroubleshootGet)s).GetResponseText() });
+            restLogTroubleshootGet.ResponseReceived += (s, e) => LogTroubleshootGetReceived?.Invoke(this, new LogTroubleshootGetEventArgs(e) { ResponseData = ((LogTroubleshootGet)s).GetResponseText() });
             restLogTroubleshootGet.GetResponseAsync();
         }
         #endregion // LogTroubleshootGet
@@ -110,10 +110,10 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         public void SupportMetaGetRequest()
         {
             log.Trace();
-            SupportMetaGetSending(this, EventArgs.Empty);
+            SupportMetaGetSending?.Invoke(this, EventArgs.Empty);
             restSupportMetaGet = new SupportMetaGet(serverData);
             restSupportMetaGet.ResponseReceiving += SupportMetaGetReceiving;
-            restSupportMetaGet.ResponseReceived += (s, e) => SupportMetaGetReceived(this, new SupportMetaGetEventArgs(e) { ResponseData = ((SupportMetaGet)s).DeserializeResponse() });
+            restSupportMetaGet.ResponseReceived += (s, e) => SupportMetaGetReceived?.Invoke(this, new SupportMetaGetEventArgs(e) { ResponseData = ((SupportMetaGet)s).DeserializeResponse() });
             restSupportMetaGet.TimeoutInSeconds = 600;
             restSupportMetaGet.GetResponseAsync();
         }
@@ -127,10 +127,10 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         public void SupportGetRequest()
         {
             log.Trace();
-            SupportGetSending(this, EventArgs.Empty);
+            SupportGetSending?.Invoke(this, EventArgs.Empty);
             restSupportGet = new SupportGet(serverData);
             restSupportGet.ResponseReceiving += SupportGetReceiving;
-            restSupportGet.ResponseReceived += (s, e) => SupportGetReceived(this, new SupportGetEventArgs(e) { Response = ((SupportGet)s).Response });
+            restSupportGet.ResponseReceived += (s, e) => SupportGetReceived?.Invoke(this, new SupportGetEventArgs(e) { Response = ((SupportGet)s).Response });
             restSupportGet.TimeoutInSeconds = 600;
             restSupportGet.GetResponseAsync();
         }

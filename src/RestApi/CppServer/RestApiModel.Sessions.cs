@@ -29,7 +29,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = SessionsTableGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restSessionsTableGet = new SessionsTableGet(serverData);
             restSessionsTableGet.ResponseReceiving += SessionsTableGetReceiving;
@@ -42,7 +42,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<SessionsTableGetEventArgs> handler = SessionsTableGetReceived;
-            handler(this, new SessionsTableGetEventArgs(e) { ResponseData = restSessionsTableGet.DeserializeResponse() });
+            handler?.Invoke(this, new SessionsTableGetEventArgs(e) { ResponseData = ((SessionsTableGet)sender).DeserializeResponse() });
         }
         #endregion // SessionsTableGet
 
@@ -59,7 +59,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = SessionsInfoGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restSessionsInfoGet = new SessionsInfoGet(serverData, sessionId);
             restSessionsInfoGet.ResponseReceiving += SessionsInfoGetReceiving;
@@ -72,7 +72,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<SessionsInfoGetEventArgs> handler = SessionsInfoGetReceived;
-            handler(this, new SessionsInfoGetEventArgs(e) { ResponseData = restSessionsInfoGet.DeserializeResponse() });
+            handler?.Invoke(this, new SessionsInfoGetEventArgs(e) { ResponseData = ((SessionsInfoGet)sender).DeserializeResponse() });
         }
         #endregion // SessionsInfoGet
 
@@ -89,7 +89,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = SessionsXmlGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restSessionsXmlGet = new SessionsXmlGet(serverData, sessionId);
             restSessionsXmlGet.ResponseReceiving += SessionsXmlGetReceiving;
@@ -102,7 +102,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<SessionsXmlGetEventArgs> handler = SessionsXmlGetReceived;
-            handler(this, new SessionsXmlGetEventArgs(e) { ResponseData = restSessionsXmlGet.GetResponseText() });
+            handler?.Invoke(this, new SessionsXmlGetEventArgs(e) { ResponseData = ((SessionsXmlGet)sender).GetResponseText() });
         }
         #endregion // SessionsXmlGet
 
@@ -119,7 +119,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogTipStatusGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogTipStatusGet = new LogTipStatusGet(serverData);
             restLogTipStatusGet.ResponseReceiving += LogTipStatusGetReceiving;
@@ -132,7 +132,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<LogTipStatusGetEventArgs> handler = LogTipStatusGetReceived;
-            handler(this, new LogTipStatusGetEventArgs(e) { ResponseData = restLogTipStatusGet.DeserializeResponse() });
+            handler?.Invoke(this, new LogTipStatusGetEventArgs(e) { ResponseData = ((LogTipStatusGet)sender).DeserializeResponse() });
         }
         #endregion // LogTipStatusGet
 
@@ -149,7 +149,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogUserlogConfigPutSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogUserlogConfigPut = new LogUserlogConfigPut(serverData, sessionId, enable: enable, disable: !enable);
             restLogUserlogConfigPut.ResponseReceiving += LogUserlogConfigPutReceiving;
@@ -162,7 +162,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<RestApiEventArgs> handler = LogUserlogConfigPutReceived;
-            handler(this, e);
+            handler?.Invoke(this, e);
         }
         #endregion // LogUserlogConfigPut
 
@@ -179,7 +179,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogTipRecordingsListGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogTipRecordingsListGet = new LogTipRecordingsListGet(serverData);
             restLogTipRecordingsListGet.ResponseReceiving += LogTipRecordingsListGetReceiving;
@@ -192,7 +192,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<LogTipRecordingsListGetEventArgs> handler = LogTipRecordingsListGetReceived;
-            handler(this, new LogTipRecordingsListGetEventArgs(e) { ResponseData = restLogTipRecordingsListGet.DeserializeResponse() });
+            handler?.Invoke(this, new LogTipRecordingsListGetEventArgs(e) { ResponseData = ((LogTipRecordingsListGet)sender).DeserializeResponse() });
         }
         #endregion // LogTipRecordingsListGet
 
@@ -210,7 +210,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogTipRecordingsDownloadGetSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogTipRecordingsDownloadGet = new LogTipRecordingsDownloadGet(serverData, path);
             restLogTipRecordingsDownloadGet.ResponseReceiving += LogTipRecordingsDownloadGetReceiving;
@@ -224,7 +224,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<LogTipRecordingsDownloadGetEventArgs> handler = LogTipRecordingsDownloadGetReceived;
-            handler(this, new LogTipRecordingsDownloadGetEventArgs(e) { Response = restLogTipRecordingsDownloadGet.Response });
+            handler?.Invoke(this, new LogTipRecordingsDownloadGetEventArgs(e) { Response = ((LogTipRecordingsDownloadGet)sender).Response });
         }
         #endregion // LogTipRecordingsDownloadGet
 
@@ -241,7 +241,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler handler = LogTipRecordingsDeletePutSending;
-            handler(this, EventArgs.Empty);
+            handler?.Invoke(this, EventArgs.Empty);
 
             restLogTipRecordingsDeletePut = new LogTipRecordingsDeletePut(serverData, path);
             restLogTipRecordingsDeletePut.ResponseReceiving += LogTipRecordingsDeletePutReceiving;
@@ -254,7 +254,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             EventHandler<RestApiEventArgs> handler = LogTipRecordingsDeletePutReceived;
-            handler(this, e);
+            handler?.Invoke(this, e);
         }
         #endregion // LogTipRecordingsDeletePut
     }

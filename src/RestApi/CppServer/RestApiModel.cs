@@ -9,9 +9,8 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
     {
         #region BalancerBackendsGet event handling
         /// <summary>
-        /// Each request method raises its Sending event directly, with no null check, so every one
-        /// of these events needs a subscriber before the matching request is made, or the call
-        /// throws NullReferenceException.
+        /// Each request method raises its Sending event first; an event with no subscriber is
+        /// skipped.
         /// </summary>
         public event EventHandler BalancerBackendsGetSending;
         /// <summary>
@@ -36,7 +35,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // We're sending
-            BalancerBackendsGetSending(this, EventArgs.Empty);
+            BalancerBackendsGetSending?.Invoke(this, EventArgs.Empty);
 
             // Call our queries
             restBalancerBackendsGet = new BalancerBackendsGet(serverData);
@@ -51,8 +50,8 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         }
 
         /// <summary>
-        /// The body is read from the field, not from sender, so if a second request starts before
-        /// the first one answers, both replies deserialize the newer request's response.
+        /// The body is read from sender, so when a second request starts before the first one
+        /// answers, each reply deserializes its own request's response.
         /// </summary>
         private void OnBalancerBackendsGetResponseReceived(object sender, RestApiEventArgs e)
         {
@@ -61,7 +60,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // Notify our client we have received confirmation of their request
-            BalancerBackendsGetReceived(this, new BalancerBackendsGetEventArgs(e) { ResponseData = restBalancerBackendsGet.DeserializeResponse() });
+            BalancerBackendsGetReceived?.Invoke(this, new BalancerBackendsGetEventArgs(e) { ResponseData = ((BalancerBackendsGet)sender).DeserializeResponse() });
         }
 
         #region BalancerBackendGet event handling
@@ -82,7 +81,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // We're sending
-            BalancerBackendGetSending(this, EventArgs.Empty);
+            BalancerBackendGetSending?.Invoke(this, EventArgs.Empty);
 
             // Call our queries
             restBalancerBackendGet = new BalancerBackendGet(serverData, id);
@@ -98,7 +97,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // Notify our client we have received confirmation of their request
-            BalancerBackendGetReceived(this, new BalancerBackendGetEventArgs(e) { ResponseData = restBalancerBackendGet.DeserializeResponse() });
+            BalancerBackendGetReceived?.Invoke(this, new BalancerBackendGetEventArgs(e) { ResponseData = ((BalancerBackendGet)sender).DeserializeResponse() });
         }
 
         #region BalancerBackendsRestartPost event handling
@@ -121,7 +120,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // We're sending
-            BalancerBackendsRestartPostSending(this, EventArgs.Empty);
+            BalancerBackendsRestartPostSending?.Invoke(this, EventArgs.Empty);
 
             // Call our queries
             restBalancerBackendsRestartPost = new BalancerBackendsRestartPost(serverData, id);
@@ -135,7 +134,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // Notify our client we have received confirmation of their request
-            BalancerBackendsRestartPostReceived(this, e);
+            BalancerBackendsRestartPostReceived?.Invoke(this, e);
         }
 
         #region BalancerBackendsStopPost event handling
@@ -152,7 +151,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // We're sending
-            BalancerBackendsStopPostSending(this, EventArgs.Empty);
+            BalancerBackendsStopPostSending?.Invoke(this, EventArgs.Empty);
 
             // Call our queries
             restBalancerBackendsStopPost = new BalancerBackendsStopPost(serverData, id);
@@ -166,7 +165,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // Notify our client we have received confirmation of their request
-            BalancerBackendsStopPostReceived(this, e);
+            BalancerBackendsStopPostReceived?.Invoke(this, e);
         }
 
         #region BalancerBackendsStartPost event handling
@@ -183,7 +182,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // We're sending
-            BalancerBackendsStartPostSending(this, EventArgs.Empty);
+            BalancerBackendsStartPostSending?.Invoke(this, EventArgs.Empty);
 
             // Call our queries
             restBalancerBackendsStartPost = new BalancerBackendsStartPost(serverData, name);
@@ -197,15 +196,15 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // Notify our client we have received confirmation of their request
-            BalancerBackendsStartPostReceived(this, e);
+            BalancerBackendsStartPostReceived?.Invoke(this, e);
         }
 
         #region BalancerConnectionsGet event handling
         public event EventHandler BalancerConnectionsGetSending;
         public event EventHandler BalancerConnectionsGetReceiving;
         /// <summary>
-        /// Its ResponseData holds the deserialized connection list, read from the current request
-        /// field when the reply arrives.
+        /// Its ResponseData holds the deserialized connection list, read from the request that
+        /// answered.
         /// </summary>
         public event EventHandler<BalancerConnectionsGetEventArgs> BalancerConnectionsGetReceived;
         #endregion BalancerConnectionsGet event handling
@@ -218,7 +217,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // We're sending
-            BalancerConnectionsGetSending(this, EventArgs.Empty);
+            BalancerConnectionsGetSending?.Invoke(this, EventArgs.Empty);
 
             // Call our queries
             restBalancerConnectionsGet = new BalancerConnectionsGet(serverData);
@@ -228,15 +227,15 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         }
 
         /// <summary>
-        /// Like the back-end list reply, this reads restBalancerConnectionsGet, so overlapping
-        /// connection requests share whichever request object was created last.
+        /// Like the back-end list reply, this reads the request that answered, so overlapping
+        /// connection requests each get their own list.
         /// </summary>
         private void OnBalancerConnectionsGetResponseReceived(object sender, RestApiEventArgs e)
         {
             log.Trace();
 
             // Notify our client we have received confirmation of their request
-            BalancerConnectionsGetReceived(this, new BalancerConnectionsGetEventArgs(e) { ResponseData = restBalancerConnectionsGet.DeserializeResponse() });
+            BalancerConnectionsGetReceived?.Invoke(this, new BalancerConnectionsGetEventArgs(e) { ResponseData = ((BalancerConnectionsGet)sender).DeserializeResponse() });
         }
 
         #region BalancerConnectionsStopPost event handling
@@ -253,7 +252,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // We're sending
-            BalancerConnectionsStopPostSending(this, EventArgs.Empty);
+            BalancerConnectionsStopPostSending?.Invoke(this, EventArgs.Empty);
 
             // Call our queries
             restBalancerConnectionsStopPost = new BalancerConnectionsStopPost(serverData, id);
@@ -267,7 +266,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             log.Trace();
 
             // Notify our client we have received confirmation of their request
-            BalancerConnectionsStopPostReceived(this, e);
+            BalancerConnectionsStopPostReceived?.Invoke(this, e);
         }
 
         #region BalancerSessionsGet event handling

@@ -13,7 +13,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
         /// </summary>
         private readonly ServerData serverData;
 
-        // The latest request of each kind; its Received handler reads the answer from here.
+        // The latest request of each kind; its Received handler reads the answer from sender.
         private Balancer.BalancerBackendsGet restBalancerBackendsGet;
         private Balancer.BalancerBackendGet restBalancerBackendGet;
         private Balancer.BalancerBackendsRestartPost restBalancerBackendsRestartPost;
@@ -72,8 +72,8 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             if (BalancerInfoGetSending != null)
                 BalancerInfoGetSending(this, EventArgs.Empty);
 
-            // Each call replaces restBalancerInfoGet, so the received handler deserializes from
-            // the most recent request object.
+            // Each call replaces restBalancerInfoGet; the received handler deserializes from the
+            // request object that answered.
             restBalancerInfoGet = new Balancer.BalancerInfoGet(serverData);
             // Handlers subscribed to BalancerInfoGetReceiving are copied in here, so only those
             // present at this call get the receiving signal for this request; later subscribers
@@ -95,7 +95,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer
             // DeserializeResponse runs only when someone listens to BalancerInfoGetReceived, so
             // without subscribers the response is never turned into data.
             if (gx != null)
-                gx(this, new Balancer.BalancerInfoGetEventArgs(e) { ResponseData = restBalancerInfoGet.DeserializeResponse() });
+                gx(this, new Balancer.BalancerInfoGetEventArgs(e) { ResponseData = ((Balancer.BalancerInfoGet)sender).DeserializeResponse() });
         }
 
         #endregion Get Balancer Info Request
