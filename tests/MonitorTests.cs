@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -114,7 +115,9 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
             using (var server = new StandInServer())
             {
                 ServerScopeNode serverNode;
-                var control = ((FormView)SnapInHost.ShowView(Monitor(server, out serverNode)[1])).Control;
+                var node = Monitor(server, out serverNode)[1];
+                var view = (FormView)SnapInHost.ShowView(node);
+                var control = view.Control;
                 // Shown as in the console: Mono's list view selects items only once it has a window.
                 new Form { Controls = { control } }.Show();
                 var list = control.Controls.OfType<ListView>().Single();
@@ -131,6 +134,14 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
                 combo.SelectedItem = "ERROR";
                 panel.Controls.OfType<Button>().Single().PerformClick();
                 Wait.Until(() => levelOf("jalretec.host") == "ERROR");
+
+                // Once the console has closed the view, the next view's answers no longer reach it.
+                typeof(Microsoft.ManagementConsole.View).GetMethod("DoShutdown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(view,
+                    new[] { typeof(SnapInHost).GetMethod("NewSyncStatus", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null) });
+                list.Items.Clear();
+                var next = ((FormView)SnapInHost.ShowView(node)).Control.Controls.OfType<ListView>().Single();
+                Wait.Until(() => next.Items.Count == 5);
+                Assert.Empty(list.Items);
             }
         }
 

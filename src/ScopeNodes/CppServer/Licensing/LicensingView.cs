@@ -31,6 +31,17 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Licensing
             }
         }
 
+        protected override void OnShutdown(SyncStatus status)
+        {
+            log.Trace();
+            var parentScopeNode = ScopeNode as LicensingScopeNode;
+            if (parentScopeNode != null)
+            {
+                parentScopeNode.LicensingGetReceived -= OnLicensingGetReceived;
+            }
+            base.OnShutdown(status);
+        }
+
         private void OnLicensingGetReceived(object sender, LicensingGetEventArgs e)
         {
             log.Trace();

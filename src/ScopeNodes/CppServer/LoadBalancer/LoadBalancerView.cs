@@ -44,6 +44,18 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer
             }
         }
 
+        protected override void OnShutdown(SyncStatus status)
+        {
+            log.Trace();
+            if (parentScopeNode != null)
+            {
+                parentScopeNode.LoadBalancerStatusReceived -= OnStatusReceived;
+                parentScopeNode.LoadBalancerStatsReceived -= OnStatsReceived;
+                parentScopeNode.LoadBalancerSessionsReceived -= OnSessionsReceived;
+            }
+            base.OnShutdown(status);
+        }
+
         // A failed request has no data: the rows stay as they were.
         private void OnStatusReceived(object sender, BalancerStatusGetEventArgs e)
         {

@@ -26,6 +26,16 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions
             }
         }
 
+        protected override void OnShutdown(SyncStatus status)
+        {
+            log.Trace();
+            if (parentScopeNode != null)
+            {
+                parentScopeNode.ColumnsChanged -= OnColumnsChanged;
+            }
+            base.OnShutdown(status);
+        }
+
         private void OnColumnsChanged(object sender, EventArgs e)
         {
             log.Trace();

@@ -38,6 +38,13 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.TipRecordings
             parentScopeNode.RecordingsReceived += OnRecordingsReceived;
         }
 
+        protected override void OnShutdown(SyncStatus status)
+        {
+            log.Trace();
+            parentScopeNode.RecordingsReceived -= OnRecordingsReceived;
+            base.OnShutdown(status);
+        }
+
         protected override void OnShow()
         {
             log.Trace();

@@ -62,6 +62,16 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.C
             }
         }
 
+        protected override void OnShutdown(SyncStatus status)
+        {
+            log.Trace();
+            if (this.parentScopeNode != null)
+            {
+                this.parentScopeNode.BalancerConnectionsGetReceived -= this.OnBalancerConnectionsGetReceived;
+            }
+            base.OnShutdown(status);
+        }
+
         /// <summary>
         /// Unlike the other members, this does not check parentScopeNode for null, so it relies on
         /// OnInitialize having found a ConnectionsScopeNode.

@@ -28,8 +28,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Consol
 
             if (parentScopeNode != null)
             {
-                // Subscribed only here and never removed in the shown code, so the node keeps this
-                // view referenced.
+                // Subscribed here and removed again at shutdown.
                 parentScopeNode.MessageAppended += OnMessageAppended;
                 parentScopeNode.ClearClicked += OnClearClicked;
 
@@ -44,6 +43,17 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Consol
                     viewControl.InitContextMenu();
                 }
             }
+        }
+
+        protected override void OnShutdown(SyncStatus status)
+        {
+            log.Trace();
+            if (parentScopeNode != null)
+            {
+                parentScopeNode.MessageAppended -= OnMessageAppended;
+                parentScopeNode.ClearClicked -= OnClearClicked;
+            }
+            base.OnShutdown(status);
         }
 
         private void OnClearClicked(object sender, EventArgs e)

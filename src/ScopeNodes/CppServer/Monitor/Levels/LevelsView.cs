@@ -27,7 +27,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Levels
             parentScopeNode = ScopeNode as LevelsScopeNode;
             if (parentScopeNode != null)
             {
-                // Subscribed once per initialization; there is no matching unsubscribe here.
+                // Subscribed once per initialization and removed again at shutdown.
                 parentScopeNode.LogMonitorLevelGetReceived += OnLogMonitorLevelGetReceived;
                 parentScopeNode.LogMonitorLevelPutReceived += OnLogMonitorLevelPutReceived;
                 parentScopeNode.LogLevelValuesGetReceived += OnLogLevelValuesGetReceived;
@@ -38,6 +38,18 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Levels
             {
                 viewControl.View = this;
             }
+        }
+
+        protected override void OnShutdown(SyncStatus status)
+        {
+            log.Trace();
+            if (parentScopeNode != null)
+            {
+                parentScopeNode.LogMonitorLevelGetReceived -= OnLogMonitorLevelGetReceived;
+                parentScopeNode.LogMonitorLevelPutReceived -= OnLogMonitorLevelPutReceived;
+                parentScopeNode.LogLevelValuesGetReceived -= OnLogLevelValuesGetReceived;
+            }
+            base.OnShutdown(status);
         }
 
         public void LogMonitoLevelGetRequest()

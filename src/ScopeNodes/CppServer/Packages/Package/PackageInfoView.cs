@@ -31,6 +31,17 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Packages.Packa
             }
         }
 
+        protected override void OnShutdown(SyncStatus status)
+        {
+            log.Trace();
+            var parentScopeNode = ScopeNode as PackageScopeNode;
+            if (parentScopeNode != null)
+            {
+                parentScopeNode.PackagesInfoGetReceived -= OnPackagesInfoGetReceived;
+            }
+            base.OnShutdown(status);
+        }
+
         private void OnPackagesInfoGetReceived(object sender, PackagesInfoGetEventArgs e)
         {
             log.Trace();

@@ -31,6 +31,13 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
             parentScopeNode.InfoReceived += OnInfoReceived;
         }
 
+        protected override void OnShutdown(SyncStatus status)
+        {
+            log.Trace();
+            parentScopeNode.InfoReceived -= OnInfoReceived;
+            base.OnShutdown(status);
+        }
+
         protected override void OnShow()
         {
             log.Trace();

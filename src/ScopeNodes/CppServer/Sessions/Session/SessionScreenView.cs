@@ -27,6 +27,13 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
             parentScopeNode.ScreenReceived += OnScreenReceived;
         }
 
+        protected override void OnShutdown(SyncStatus status)
+        {
+            log.Trace();
+            parentScopeNode.ScreenReceived -= OnScreenReceived;
+            base.OnShutdown(status);
+        }
+
         protected override void OnShow()
         {
             log.Trace();
