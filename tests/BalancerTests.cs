@@ -292,9 +292,13 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
         [Fact]
         public void ProductInfoShowsConfigLibrariesAndBackend()
         {
-            var control = ((FormView)SnapInHost.ShowView(Child<ProductInfoScopeNode>(balancer))).Control;
+            var node = Child<ProductInfoScopeNode>(balancer);
+            // Heard before the view: the backend info then reads as from a server that sends Build as null.
+            node.BalancerInfoGetReceived += (s, e) => e.ResponseData.backend_info.Build = null;
+            var control = ((FormView)SnapInHost.ShowView(node)).Control;
 
             Wait.Until(() => Row(control, "Version") != null);
+            Assert.Equal("", Row(control, "Build"));
             Assert.Equal("least-sessions", Row(control, "balancing"));
             Assert.Equal("3.0.11", Row(control, "OpenSSL"));
             Assert.Equal("JalreTec GUI Engine", Row(control, "Product"));

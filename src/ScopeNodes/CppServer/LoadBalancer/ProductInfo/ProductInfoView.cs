@@ -48,6 +48,16 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.P
             }
         }
 
+        protected override void OnShutdown(SyncStatus status)
+        {
+            log.Trace();
+            if (parentScopeNode != null)
+            {
+                parentScopeNode.BalancerInfoGetReceived -= OnBalancerInfoGetReceived;
+            }
+            base.OnShutdown(status);
+        }
+
         private void OnBalancerInfoGetReceived(object sender, BalancerInfoGetEventArgs e)
         {
             log.Trace();
@@ -104,40 +114,39 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.P
                 if (responseJson.backend_info != null)
                 {
                     var backendJson = responseJson.backend_info;
-                    // Every string field is read with ToString, so a null value in the backend
-                    // info throws here and the remaining rows are not added.
+                    // String fields are added as they are, so a null value shows an empty cell.
                     viewControl.Add("Bidirectional", backendJson.Bidirectional.ToString(), false);
-                    viewControl.Add("Build", backendJson.Build.ToString(), false);
+                    viewControl.Add("Build", backendJson.Build, false);
                     viewControl.Add("Charset", backendJson.CharSet.ToString(), false);
                     viewControl.Add("Citrix", backendJson.Citrix.ToString(), false);
                     viewControl.Add("Codepage", backendJson.Codepage.ToString(), false);
-                    viewControl.Add("Compiler version", backendJson.CompilerVersion.ToString(), false);
+                    viewControl.Add("Compiler version", backendJson.CompilerVersion, false);
                     viewControl.Add("DBCS", backendJson.DBCS.ToString(), false);
-                    viewControl.Add("FIPS 140-2 Error", backendJson.FIPS_140_2Error.ToString(), false);
-                    viewControl.Add("FIPS 140-2 Mode", backendJson.FIPS_140_2Mode.ToString(), false);
-                    viewControl.Add("ICU version", backendJson.ICUVersion.ToString(), false);
-                    viewControl.Add("LibXML version", backendJson.LibXMLVersion.ToString(), false);
-                    viewControl.Add("LibXSLT version", backendJson.LibXSLTVersion.ToString(), false);
-                    viewControl.Add("MRI code", backendJson.MRI_Code.ToString(), false);
-                    viewControl.Add("MRI path", backendJson.MRI_Path.ToString(), false);
-                    viewControl.Add("Machine name", backendJson.MachineName.ToString(), false);
-                    viewControl.Add("Memory manager strategy", backendJson.MemoryManagerStrategy.ToString(), false);
+                    viewControl.Add("FIPS 140-2 Error", backendJson.FIPS_140_2Error, false);
+                    viewControl.Add("FIPS 140-2 Mode", backendJson.FIPS_140_2Mode, false);
+                    viewControl.Add("ICU version", backendJson.ICUVersion, false);
+                    viewControl.Add("LibXML version", backendJson.LibXMLVersion, false);
+                    viewControl.Add("LibXSLT version", backendJson.LibXSLTVersion, false);
+                    viewControl.Add("MRI code", backendJson.MRI_Code, false);
+                    viewControl.Add("MRI path", backendJson.MRI_Path, false);
+                    viewControl.Add("Machine name", backendJson.MachineName, false);
+                    viewControl.Add("Memory manager strategy", backendJson.MemoryManagerStrategy, false);
                     viewControl.Add("OS OEM codepage", backendJson.OS_OEM_Codepage.ToString(), false);
                     viewControl.Add("OS codepage", backendJson.OS_Codepage.ToString(), false);
                     viewControl.Add("OS file handles", backendJson.OSFileHandles.ToString(), false);
                     viewControl.Add("OS max file handles", backendJson.OSMaxFileHandles.ToString(), false);
-                    viewControl.Add("OS", backendJson.OS.ToString(), false);
-                    viewControl.Add("OpenSSL version", backendJson.OpenSSLVersion.ToString(), false);
-                    viewControl.Add("Path", backendJson.Path.ToString(), false);
-                    viewControl.Add("Processor count", backendJson.ProcessorQty.ToString(), false);
-                    viewControl.Add("Processor", backendJson.Processor.ToString(), false);
-                    viewControl.Add("Product", backendJson.Product.ToString(), false);
-                    viewControl.Add("SSH version", backendJson.SSHVersion.ToString(), false);
-                    viewControl.Add("Screen size", backendJson.ScreenSize.ToString(), false);
-                    viewControl.Add("Socket manager strategy", backendJson.SocketManagerStrategy.ToString(), false);
+                    viewControl.Add("OS", backendJson.OS, false);
+                    viewControl.Add("OpenSSL version", backendJson.OpenSSLVersion, false);
+                    viewControl.Add("Path", backendJson.Path, false);
+                    viewControl.Add("Processor count", backendJson.ProcessorQty, false);
+                    viewControl.Add("Processor", backendJson.Processor, false);
+                    viewControl.Add("Product", backendJson.Product, false);
+                    viewControl.Add("SSH version", backendJson.SSHVersion, false);
+                    viewControl.Add("Screen size", backendJson.ScreenSize, false);
+                    viewControl.Add("Socket manager strategy", backendJson.SocketManagerStrategy, false);
                     viewControl.Add("System colors", backendJson.SystemColors.ToString(), false);
                     viewControl.Add("Terminal server", backendJson.TerminalServer.ToString(), false);
-                    viewControl.Add("Version", backendJson.Version.ToString(), false);
+                    viewControl.Add("Version", backendJson.Version, false);
                 }
             }
         }
