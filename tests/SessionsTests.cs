@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using LegacySnapIn.Wrq.Profiles8;
 using Microsoft.ManagementConsole;
+using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Log;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Session;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Session.MoaxViewer;
@@ -121,6 +122,15 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
             Assert.Contains("<pre style=\"color: rgb(170, 0, 170)\" >e noon, gate B, ring twice</pre>", html);
         }
 
+        // What the dialog does once the user has picked the file.
+        private TipDowloadDialog StartTipDownload(string path)
+        {
+            var dialog = new TipDowloadDialog(NewServerData(), "S1001");
+            typeof(TipDowloadDialog).GetField("savePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, path);
+            typeof(TipDowloadDialog).GetMethod("StartDownload", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null);
+            return dialog;
+        }
+
         [Fact]
         public void TipRecordDownloadsIntoAZipThatOpensAndFreesItsConnection()
         {
@@ -131,11 +141,7 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
             for (int i = 0; i < 3; i++)
             {
                 string path = Path.Combine(Path.GetTempPath(), "tip_" + Guid.NewGuid() + ".zip");
-                var dialog = new TipDowloadDialog(NewServerData(), "S1001");
-
-                // What the dialog does once the user has picked the file.
-                typeof(TipDowloadDialog).GetField("savePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, path);
-                typeof(TipDowloadDialog).GetMethod("StartDownload", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null);
+                var dialog = StartTipDownload(path);
                 Wait.Until(() => dialog.DialogResult == DialogResult.OK);
 
                 using (var zip = ZipFile.OpenRead(path))
@@ -147,6 +153,33 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
 
             var list = (ListView)((FormView)SnapInHost.ShowView(new SessionScopeNode(NewServerData(), "S1001"))).Control.Controls[0];
             Wait.Until(() => list.Items.Count > 0);
+        }
+
+        [Fact]
+        public void TipRecordDownloadThatCannotWriteIsNotOpened()
+        {
+            // The folder picked is gone by the time the file is written.
+            var dialog = StartTipDownload(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "tip.zip"));
+            string box = Wait.WhileFormShows(() => Wait.Until(() => dialog.IsDisposed), Wait.MessageBoxText);
+
+            Assert.StartsWith("Writing file error: Could not to write file", box);
+            Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
+        }
+
+        [Fact]
+        public void TipRecordDownloadCancelledBeforeTheAnswerWritesNothing()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "tip_" + Guid.NewGuid() + ".zip");
+            var dialog = StartTipDownload(path);
+            var model = typeof(TipDowloadDialog).GetField("model", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+            var request = (LogTipGet)model.GetType().GetField("restLogTipGet", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(model);
+            bool answered = false;
+            request.ResponseReceived += (s, e) => answered = true;
+
+            typeof(TipDowloadDialog).GetMethod("buttonCancel_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
+            Wait.Until(() => answered);
+
+            Assert.Null(typeof(TipDowloadDialog).GetField("response", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog));
         }
 
         [Fact]

@@ -107,7 +107,9 @@ namespace EngineServer
                 Data.Entry("screen.xml", screens[id]),
                 Data.Entry("session.log", log.ToString()),
                 Data.Entry("info.json", s.ToString()));
-            return Reply.Bytes("application/zip", zip).With("Content-Disposition", "attachment; filename=tip_" + id + ".zip");
+            var reply = Reply.Bytes("application/zip", zip).With("Content-Disposition", "attachment; filename=tip_" + id + ".zip");
+            reply.Chunked = true;
+            return reply;
         }
 
         private Reply UserlogConfig(Exchange x, string id)

@@ -65,6 +65,8 @@ namespace EngineServer
         public readonly List<KeyValuePair<string, string>> Headers = new List<KeyValuePair<string, string>>();
         public string Server;
         public bool ExitAfter;
+        // Sent without a Content-Length, as a body streamed while it is made.
+        public bool Chunked;
 
         public static Reply Text(int status, string text)
         {
@@ -110,7 +112,14 @@ namespace EngineServer
             {
                 response.AddHeader(h.Key, h.Value);
             }
-            response.ContentLength64 = Body.Length;
+            if (Chunked)
+            {
+                response.SendChunked = true;
+            }
+            else
+            {
+                response.ContentLength64 = Body.Length;
+            }
             if (!headOnly)
             {
                 response.OutputStream.Write(Body, 0, Body.Length);

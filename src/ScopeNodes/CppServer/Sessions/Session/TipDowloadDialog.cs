@@ -217,7 +217,9 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
         {
             log.Trace();
 
-            // A running download stops at its next read (bgw_DoWork checks CancellationPending).
+            // An answer still to come is dropped; a running download stops at its next read
+            // (bgw_DoWork checks CancellationPending).
+            model.LogTipGetReceived -= OnLogTipGetReceived;
             if (bgw != null && bgw.IsBusy) {
                 bgw.CancelAsync();
             }
@@ -277,8 +279,8 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
             labelStatus.Visible = pictureLoadingAnimate.Visible = false;
             progressDownload.Visible = true;
             // The bar counts bytes: each progress report adds the bytes read until the total
-            // reaches ContentLength.
-            progressDownload.Maximum = (int)response.ContentLength;
+            // reaches ContentLength; with no length (-1) the bar stays empty.
+            progressDownload.Maximum = (int)Math.Max(0, response.ContentLength);
 
             RunDowloadWorker();
         }
@@ -317,7 +319,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
                 int bytesRead;
 
                 // create a file stream to write response
-                using (var file = File.Create(savePath, (int)response.ContentLength)) {
+                using (var file = File.Create(savePath, BufferSize)) {
 
                     // zero indicates no more data in the received stream
                     while ((bytesRead = stream.Read(buffer, 0, buffer.Length)) > 0) {
@@ -343,6 +345,9 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
             catch (Exception ex) {
                 log.ErrorFormat("Exception while writing file \"{0}\": {1}", savePath, ex.Message);
                 MessageBox.Show("Could not to write file " + savePath + ": " + ex.Message, "Writing file error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+
+                // not finished: no explorer and no OK
+                e.Cancel = true;
             }
             finally {
                 // the request base leaves a taken response open: free its connection
