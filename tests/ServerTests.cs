@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.ManagementConsole;
@@ -11,6 +15,7 @@ using Welravo.JalreTec.ManagementConsole.ScopeNodes;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Configuration;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Server;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.Root;
+using Welravo.JalreTec.ManagementConsole.ScopeNodes.Root.Discover;
 using Xunit;
 using View = Microsoft.ManagementConsole.View;
 
@@ -113,6 +118,32 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
 
             Assert.Contains("iphlpapi", error.Message);
             Assert.Empty(root.ServerList);
+        }
+
+        // A listening row of this process, as iphlpapi would give it.
+        private class ThisProcessRow : IpHelperApi.ITCPROW
+        {
+            public TcpState getState() { return TcpState.Listen; }
+            public int getPid() { return Process.GetCurrentProcess().Id; }
+            public IPEndPoint getLocal() { return new IPEndPoint(IPAddress.Loopback, 8080); }
+            public IPEndPoint getRemote() { return new IPEndPoint(IPAddress.Any, 0); }
+        }
+
+        [Theory]
+        [InlineData("legasrv -y{0} -p 8080", "console.ini")]
+        [InlineData("legasrv -y\"{0}\" -p 8080", "my console.ini")]
+        public void DiscoverTakesTheConsoleIniAfterY(string commandLine, string name)
+        {
+            string ini = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), name);
+            Directory.CreateDirectory(Path.GetDirectoryName(ini));
+            File.WriteAllText(ini, "");
+            var type = typeof(DiscoverLegauiteEngines);
+            var rowType = type.GetNestedType("TcpRowEx", BindingFlags.NonPublic);
+            object row = Activator.CreateInstance(rowType);
+            rowType.GetField("Row").SetValue(row, new TcpRow(new ThisProcessRow()));
+            rowType.GetField("CommandLine").SetValue(row, string.Format(commandLine, ini));
+
+            Assert.Equal(ini, type.GetMethod("resolveConsoleInit", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { row }));
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.Root.Discover
         /// Captures the value after -y, either a quoted string with its quotes or an unquoted run,
         /// ending at whitespace or end of line.
         /// </summary>
-        private static Regex consoleArgumentMatcher = new Regex(@"\-y(""[^""]*""|[^""]+)(\s+|$)", RegexOptions.IgnoreCase);
+        private static Regex consoleArgumentMatcher = new Regex(@"\-y(""[^""]*""|[^""\s]+)(\s+|$)", RegexOptions.IgnoreCase);
         static List<string> consoleIniFolders = new List<string>() {
             System.Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData),
             System.Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData),
@@ -216,9 +216,8 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.Root.Discover
             string defaultIniFile = "console.ini";
             if (match.Success)
             {
-                var m = match.Groups[1].Value;
-                // A -y path only replaces the default when that file exists; a quoted value keeps
-                // its quotes and so usually fails this check.
+                var m = match.Groups[1].Value.Trim('"');
+                // A -y path, without its quotes, only replaces the default when that file exists.
                 if (File.Exists(m))
                     defaultIniFile = m;
             }
