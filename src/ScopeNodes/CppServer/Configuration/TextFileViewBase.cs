@@ -39,6 +39,20 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Configuration
             }
         }
 
+        protected override void OnShutdown(Microsoft.ManagementConsole.SyncStatus status)
+        {
+            log.Trace();
+
+            if (ParentScopeNode != null)
+            {
+                ParentScopeNode.LoadRequestReceived -= OnLoadRequestReceived;
+                ParentScopeNode.SaveRequestReceived -= OnSaveRequestReceived;
+                ParentScopeNode.SaveClicked -= OnSaveClick;
+                ParentScopeNode.RevertClicked -= OnRevertClick;
+            }
+            base.OnShutdown(status);
+        }
+
         private void OnLoadRequestReceived(object sender, T e)
         {
             log.Trace();
@@ -76,10 +90,11 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Configuration
 
             if (ViewControl != null)
             {
-                // Save failures are reported here; success shows nothing because the text was
-                // already marked unmodified on click.
+                // Save failures are reported here and mark the text modified again; success shows
+                // nothing because the text was already marked unmodified on click.
                 if (!e.IsOk)
                 {
+                    ViewControl.Modified = true;
                     string message = "Failed to save changes";
                     if (e.ExceptionOccured)
                         message += ": " + e.HttpException.Message;
@@ -95,8 +110,8 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Configuration
             if (ViewControl != null && ParentScopeNode != null)
             {
                 ParentScopeNode.SaveRequestInvoke(ViewControl.TextContent);
-                // Modified is cleared as soon as the save is requested, before the server answers,
-                // so a failed save still leaves the editor marked unmodified.
+                // Modified is cleared as soon as the save is requested, before the server answers;
+                // a failed save sets it again.
                 ViewControl.Modified = false;
             }
         }

@@ -60,7 +60,8 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Server {
 
         public static void Show( string text = null, string title = null ) {
 
-            // Each call starts its own Notepad process, which is not closed or tracked.
+            // Each call starts its own Notepad process, which is not closed or tracked; only its
+            // Process object is released.
             ProcessStartInfo psi = new ProcessStartInfo( @"notepad.exe" );
             // Process.Start may return null; then nothing is set.
             Process p = Process.Start( psi );
@@ -81,6 +82,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Server {
                     // WM_SETTEXT replaces the whole text of the edit control in one message.
                     SendMessage( editControl, WM_SETTEXT, 0, text );
                 }
+                p.Dispose();
             }
         }
     }
