@@ -4,7 +4,6 @@ using System.Net.NetworkInformation;
 
 namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.Root.Discover
 {
-    //---TCPROW HELPER FOR IPHLPAPI---
     public class TcpRow
     {
         public IPEndPoint LocalEndPoint { get; private set; }
