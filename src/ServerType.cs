@@ -1,3 +1,5 @@
+using Welravo.JalreTec.ManagementConsole.ScopeNodes;
+
 namespace Welravo.JalreTec.ManagementConsole
 {
     /// <summary>
@@ -13,31 +15,31 @@ namespace Welravo.JalreTec.ManagementConsole
         public static readonly ServerType Unknown = new ServerType
         {
             Name = "Unknown",
-            ImageId = 2
+            ImageId = (int)ImageType.SERVER_UNKNOWN
         };
 
         public static readonly ServerType Gui = new ServerType()
         {
             Name = "JalreTec GUI Engine",
-            ImageId = 3
+            ImageId = (int)ImageType.SERVER_GUI
         };
 
         public static readonly ServerType Gateway = new ServerType()
         {
             Name = "JalreTec Integration Gateway",
-            ImageId = 4
+            ImageId = (int)ImageType.SERVER_GATEWAY
         };
 
         public static readonly ServerType Mobile = new ServerType()
         {
             Name = "JalreTec Mobile Engine",
-            ImageId = 5
+            ImageId = (int)ImageType.SERVER_MOBILE
         };
 
         public static readonly ServerType WebUi = new ServerType()
         {
             Name = "JalreTec Web UI Engine",
-            ImageId = 6
+            ImageId = (int)ImageType.SERVER_WEBUI
         };
 
         /// <summary>

@@ -1,8 +1,7 @@
 namespace Welravo.JalreTec.ManagementConsole.ScopeNodes
 {
     /// <summary>
-    /// Indexes into the snap-in's image list; 2 to 6 are the server kinds' ImageIds (ServerType),
-    /// 15 and 20 the numbers the properties and licence nodes use.
+    /// Indexes into the snap-in's image list; 2 to 6 are the server kinds' ImageIds (ServerType).
     /// </summary>
     internal enum ImageType
     {

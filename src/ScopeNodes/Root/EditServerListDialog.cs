@@ -61,10 +61,10 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.Root
                     // image 0.
                     switch (serverNode.ServerType.ImageId)
                     {
-                        case ServerImageIndex.Cics: item.StateImageIndex = 1; break;
-                        case ServerImageIndex.Ims: item.StateImageIndex = 2; break;
-                        case ServerImageIndex.Mfds: item.StateImageIndex = 3; break;
-                        case ServerImageIndex.ES: item.StateImageIndex = 4; break;
+                        case (int)ImageType.SERVER_GUI: item.StateImageIndex = 1; break;
+                        case (int)ImageType.SERVER_GATEWAY: item.StateImageIndex = 2; break;
+                        case (int)ImageType.SERVER_MOBILE: item.StateImageIndex = 3; break;
+                        case (int)ImageType.SERVER_WEBUI: item.StateImageIndex = 4; break;
                         default: item.StateImageIndex = 0; break;
                     }
                     listViewServers.Items.Add(item);

@@ -23,7 +23,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Configuration.
 
             // Refresh is the only standard verb enabled, so the console's Refresh command triggers
             // a reload.
-            ImageId = 15;
+            ImageId = (int)ImageType.PROPERTIES;
             EnabledStandardVerbs = StandardVerbs.Refresh;
 
             // The GET and POST requests share the same sending and receiving handlers, so progress

@@ -22,7 +22,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Licensing.Lice
         /// </summary>
         public LicenseInfoScopeNode( ServerData serverData, JsonLicense jsonLicense ) : base( serverData, true ) {
             log.Trace();
-            ImageId = 20;
+            ImageId = (int)ImageType.LICENSE;
             JsonLicenseData = jsonLicense;
             HelpTopic = "legmc.chm::/concepts/con_lmc_nodelicensing.htm";
             try {
