@@ -143,7 +143,7 @@ namespace Welravo.JalreTec.ManagementConsole.Tests
             rowType.GetField("Row").SetValue(row, new TcpRow(new ThisProcessRow()));
             rowType.GetField("CommandLine").SetValue(row, string.Format(commandLine, ini));
 
-            Assert.Equal(ini, type.GetMethod("resolveConsoleInit", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { row }));
+            Assert.Equal(ini, type.GetMethod("resolveConsoleIni", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { row }));
         }
 
         [Fact]

@@ -124,7 +124,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.Root.Discover
                             // CommandLine can be null when WMI cannot read it; an empty string
                             // keeps the regex match working.
                             var rowEx = new TcpRowEx { Row = row, CommandLine = cl == null ? "" : cl.ToString() };
-                            rowEx.ConsoleIni = resolveConsoleInit(rowEx);
+                            rowEx.ConsoleIni = resolveConsoleIni(rowEx);
                             if (rowEx.ConsoleIni != null)
                             {
                                 var iniFile = new IniFile(rowEx.ConsoleIni);
@@ -207,7 +207,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.Root.Discover
             return TestConnectionResult.Error;
         }
 
-        static string resolveConsoleInit(TcpRowEx exRow)
+        static string resolveConsoleIni(TcpRowEx exRow)
         {
             var alternatives = new List<string>();
 

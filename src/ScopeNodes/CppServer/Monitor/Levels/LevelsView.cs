@@ -52,7 +52,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Levels
             base.OnShutdown(status);
         }
 
-        public void LogMonitoLevelGetRequest()
+        public void LogMonitorLevelGetRequest()
         {
             log.Trace();
             if (parentScopeNode != null)
@@ -61,7 +61,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Levels
             }
         }
 
-        public void LogMonitoLevelPutRequest(string name, string level)
+        public void LogMonitorLevelPutRequest(string name, string level)
         {
             log.Trace();
             if (parentScopeNode != null)
@@ -77,7 +77,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Levels
         protected override void OnShow()
         {
             log.Trace();
-            LogMonitoLevelGetRequest();
+            LogMonitorLevelGetRequest();
         }
 
         private void OnLogMonitorLevelGetReceived(object sender, LogMonitorLevelGetEventArgs e)

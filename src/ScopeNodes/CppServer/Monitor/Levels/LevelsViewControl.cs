@@ -135,7 +135,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Levels
             string level = comboBoxLevel.SelectedItem as string;
             if (View != null && SelectedLogger != null && level != null)
             {
-                View.LogMonitoLevelPutRequest(SelectedLogger, level);
+                View.LogMonitorLevelPutRequest(SelectedLogger, level);
             }
         }
     }

@@ -282,10 +282,10 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Sessions.Sessi
             // reaches ContentLength; with no length (-1) the bar stays empty.
             progressDownload.Maximum = (int)Math.Max(0, response.ContentLength);
 
-            RunDowloadWorker();
+            RunDownloadWorker();
         }
 
-        private void RunDowloadWorker()
+        private void RunDownloadWorker()
         {
             log.Trace();
 
