@@ -25,11 +25,11 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Consol
         private Button buttonOk;
         private SplitContainer splitContainerColors;
         private ColorDialog colorDialog;
-        private Label label10;
-        private Label label8;
-        private Label label6;
-        private Label label4;
-        private Label label2;
+        private Label labelTrace;
+        private Label labelDebug;
+        private Label labelInfo;
+        private Label labelWarn;
+        private Label labelError;
         private Label labelFatal;
         private Label labelTraceColor;
         private Label labelDebugColor;
@@ -68,11 +68,11 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Consol
 			this.labelPattern = new System.Windows.Forms.Label();
 			this.groupBoxColors = new System.Windows.Forms.GroupBox();
 			this.splitContainerColors = new System.Windows.Forms.SplitContainer();
-			this.label10 = new System.Windows.Forms.Label();
-			this.label8 = new System.Windows.Forms.Label();
-			this.label6 = new System.Windows.Forms.Label();
-			this.label4 = new System.Windows.Forms.Label();
-			this.label2 = new System.Windows.Forms.Label();
+			this.labelTrace = new System.Windows.Forms.Label();
+			this.labelDebug = new System.Windows.Forms.Label();
+			this.labelInfo = new System.Windows.Forms.Label();
+			this.labelWarn = new System.Windows.Forms.Label();
+			this.labelError = new System.Windows.Forms.Label();
 			this.labelFatal = new System.Windows.Forms.Label();
 			this.labelTraceNums = new System.Windows.Forms.Label();
 			this.labelDebugNums = new System.Windows.Forms.Label();
@@ -160,11 +160,11 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Consol
 			// 
 			// splitContainerColors.Panel1
 			// 
-			this.splitContainerColors.Panel1.Controls.Add(this.label10);
-			this.splitContainerColors.Panel1.Controls.Add(this.label8);
-			this.splitContainerColors.Panel1.Controls.Add(this.label6);
-			this.splitContainerColors.Panel1.Controls.Add(this.label4);
-			this.splitContainerColors.Panel1.Controls.Add(this.label2);
+			this.splitContainerColors.Panel1.Controls.Add(this.labelTrace);
+			this.splitContainerColors.Panel1.Controls.Add(this.labelDebug);
+			this.splitContainerColors.Panel1.Controls.Add(this.labelInfo);
+			this.splitContainerColors.Panel1.Controls.Add(this.labelWarn);
+			this.splitContainerColors.Panel1.Controls.Add(this.labelError);
 			this.splitContainerColors.Panel1.Controls.Add(this.labelFatal);
 			// 
 			// splitContainerColors.Panel2
@@ -185,50 +185,50 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Consol
 			this.splitContainerColors.SplitterDistance = 56;
 			this.splitContainerColors.TabIndex = 0;
 			// 
-			// label10
+			// labelTrace
 			// 
-			this.label10.AutoSize = true;
-			this.label10.Location = new System.Drawing.Point(3, 130);
-			this.label10.Name = "label10";
-			this.label10.Size = new System.Drawing.Size(46, 13);
-			this.label10.TabIndex = 10;
-			this.label10.Text = "TRACE:";
+			this.labelTrace.AutoSize = true;
+			this.labelTrace.Location = new System.Drawing.Point(3, 130);
+			this.labelTrace.Name = "labelTrace";
+			this.labelTrace.Size = new System.Drawing.Size(46, 13);
+			this.labelTrace.TabIndex = 10;
+			this.labelTrace.Text = "TRACE:";
 			// 
-			// label8
+			// labelDebug
 			// 
-			this.label8.AutoSize = true;
-			this.label8.Location = new System.Drawing.Point(3, 104);
-			this.label8.Name = "label8";
-			this.label8.Size = new System.Drawing.Size(48, 13);
-			this.label8.TabIndex = 8;
-			this.label8.Text = "DEBUG:";
+			this.labelDebug.AutoSize = true;
+			this.labelDebug.Location = new System.Drawing.Point(3, 104);
+			this.labelDebug.Name = "labelDebug";
+			this.labelDebug.Size = new System.Drawing.Size(48, 13);
+			this.labelDebug.TabIndex = 8;
+			this.labelDebug.Text = "DEBUG:";
 			// 
-			// label6
+			// labelInfo
 			// 
-			this.label6.AutoSize = true;
-			this.label6.Location = new System.Drawing.Point(3, 78);
-			this.label6.Name = "label6";
-			this.label6.Size = new System.Drawing.Size(35, 13);
-			this.label6.TabIndex = 6;
-			this.label6.Text = "INFO:";
+			this.labelInfo.AutoSize = true;
+			this.labelInfo.Location = new System.Drawing.Point(3, 78);
+			this.labelInfo.Name = "labelInfo";
+			this.labelInfo.Size = new System.Drawing.Size(35, 13);
+			this.labelInfo.TabIndex = 6;
+			this.labelInfo.Text = "INFO:";
 			// 
-			// label4
+			// labelWarn
 			// 
-			this.label4.AutoSize = true;
-			this.label4.Location = new System.Drawing.Point(4, 52);
-			this.label4.Name = "label4";
-			this.label4.Size = new System.Drawing.Size(44, 13);
-			this.label4.TabIndex = 4;
-			this.label4.Text = "WARN:";
+			this.labelWarn.AutoSize = true;
+			this.labelWarn.Location = new System.Drawing.Point(4, 52);
+			this.labelWarn.Name = "labelWarn";
+			this.labelWarn.Size = new System.Drawing.Size(44, 13);
+			this.labelWarn.TabIndex = 4;
+			this.labelWarn.Text = "WARN:";
 			// 
-			// label2
+			// labelError
 			// 
-			this.label2.AutoSize = true;
-			this.label2.Location = new System.Drawing.Point(3, 26);
-			this.label2.Name = "label2";
-			this.label2.Size = new System.Drawing.Size(49, 13);
-			this.label2.TabIndex = 2;
-			this.label2.Text = "ERROR:";
+			this.labelError.AutoSize = true;
+			this.labelError.Location = new System.Drawing.Point(3, 26);
+			this.labelError.Name = "labelError";
+			this.labelError.Size = new System.Drawing.Size(49, 13);
+			this.labelError.TabIndex = 2;
+			this.labelError.Text = "ERROR:";
 			// 
 			// labelFatal
 			// 
@@ -425,7 +425,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Consol
         /// </summary>
         public LogSettingsDialog(ServerData serverData)
         {
-            LogExtensions.Trace(log);
+            log.Trace();
             this.serverData = serverData;
             // Must run before the lines below, because the designer's default colours would
             // otherwise overwrite the stored ones.
@@ -474,9 +474,8 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Consol
         /// </summary>
         private string ApplyPattern(string pattern)
         {
-            LogExtensions.Trace(log);
-            PatternLayout patternLayout;
-            patternLayout = new PatternLayout( pattern );
+            log.Trace();
+            PatternLayout patternLayout = new PatternLayout( pattern );
             LoggingEventData eventData = new LoggingEventData();
             eventData.LoggerName = "jalretec.example";
             eventData.Level = Level.Debug;
@@ -494,7 +493,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Consol
 
         private void buttonOk_Click(object sender, EventArgs e)
         {
-            LogExtensions.Trace(log);
+            log.Trace();
             // save data
             serverData.LogColors.Fatal = labelFatalColor.BackColor;
             serverData.LogColors.Error = labelErrorColor.BackColor;
@@ -509,13 +508,13 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Consol
 
         private void buttonCancel_Click(object sender, EventArgs e)
         {
-            LogExtensions.Trace(log);
+            log.Trace();
             this.DialogResult = DialogResult.Cancel;
         }
 
         private void labelColor_Click(object sender, EventArgs e)
         {
-            LogExtensions.Trace(log);
+            log.Trace();
             Label label = sender as Label;
             // Preselects the current colour, so closing the picker without OK keeps the swatch as
             // it was.
