@@ -46,18 +46,18 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi
 
         public static void ShowProperties(X509Certificate cert)
         {
-            CRYPTUI_VIEWCERTIFICATE_STRUCT struct1 = new CRYPTUI_VIEWCERTIFICATE_STRUCT();
+            CRYPTUI_VIEWCERTIFICATE_STRUCT viewInfo = new CRYPTUI_VIEWCERTIFICATE_STRUCT();
             // dwSize must hold the marshalled size so the native side accepts the structure
             // layout.
-            struct1.dwSize = Marshal.SizeOf(struct1);
+            viewInfo.dwSize = Marshal.SizeOf(viewInfo);
             // The dialog reads the native certificate context directly, so cert must stay alive
             // until the call returns.
-            struct1.pCertContext = cert.Handle;
-            struct1.szTitle = "Certificate Info";
-            struct1.nStartPage = 0;
+            viewInfo.pCertContext = cert.Handle;
+            viewInfo.szTitle = "Certificate Info";
+            viewInfo.nStartPage = 0;
             bool pfPropertiesChanged = false;
 
-            if (!CryptUIDlgViewCertificate(ref struct1, ref pfPropertiesChanged))
+            if (!CryptUIDlgViewCertificate(ref viewInfo, ref pfPropertiesChanged))
             {
                 int lastWin32Error = Marshal.GetLastWin32Error();
 

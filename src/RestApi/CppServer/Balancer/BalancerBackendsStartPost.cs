@@ -6,7 +6,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Balancer
     /// </summary>
     internal class BalancerBackendsStartPost : RestApiRequestBase
     {
-        public BalancerBackendsStartPost(ServerData serverData, string eid) : base(serverData, $"/admin/balancer/backends/start", $"eid={eid}", "POST")
+        public BalancerBackendsStartPost(ServerData serverData, string eid) : base(serverData, "/admin/balancer/backends/start", $"eid={eid}", "POST")
         {
         }
     }

@@ -6,7 +6,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Balancer
     /// </summary>
     internal class BalancerBackendsStopPost : RestApiRequestBase
     {
-        public BalancerBackendsStopPost(ServerData serverData, long id) : base(serverData, $"/admin/balancer/backends/stop", $"id={id.ToString()}", "POST")
+        public BalancerBackendsStopPost(ServerData serverData, long id) : base(serverData, "/admin/balancer/backends/stop", $"id={id}", "POST")
         {
         }
     }

@@ -1,4 +1,5 @@
 using Welravo.JalreTec.ManagementConsole.RestApi;
+using Welravo.JalreTec.ManagementConsole.RestApi.CppServer;
 using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Balancer;
 using Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.Backends.Backend;
 
@@ -17,7 +18,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.B
     {
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        private Welravo.JalreTec.ManagementConsole.RestApi.CppServer.RestApiModel model;
+        private RestApiModel model;
 
         public BackendsScopeNode(ServerData serverData) : base(serverData)
         {
@@ -25,7 +26,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.B
 
             // Each node owns its own model, so the event handlers below only ever see responses to
             // requests made from this node.
-            model = new Welravo.JalreTec.ManagementConsole.RestApi.CppServer.RestApiModel(serverData);
+            model = new RestApiModel(serverData);
 
             // properties
             DisplayName = "Backends";
@@ -65,7 +66,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.B
             model.BalancerBackendsGetRequest();
         }
 
-        private void OnBalancerBackendsGetReceived(object sender, Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Balancer.BalancerBackendsGetEventArgs e)
+        private void OnBalancerBackendsGetReceived(object sender, BalancerBackendsGetEventArgs e)
         {
             log.Trace();
 
@@ -110,7 +111,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.B
             Refresh();
         }
 
-        private void OnBalancerSessionsTableGetReceived(object sender, Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Balancer.BalancerSessionsTableGetEventArgs e)
+        private void OnBalancerSessionsTableGetReceived(object sender, BalancerSessionsTableGetEventArgs e)
         {
             log.Trace();
 
@@ -161,7 +162,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.B
         /// Merges the response into Children by id: existing nodes are updated, new ids are added,
         /// and nodes not seen in this response are removed by AfterUpdate.
         /// </summary>
-        private void UpdateBackends(Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Balancer.BalancerBackendsGetEventArgs e)
+        private void UpdateBackends(BalancerBackendsGetEventArgs e)
         {
             log.Trace();
 
@@ -190,7 +191,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.B
                 }
                 else
                 {
-                    var baseNode = node as Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.Backends.Backend.BackendScopeNode;
+                    var baseNode = node as BackendScopeNode;
                     if (baseNode != null)
                     {
                         baseNode.Update(backend);
@@ -201,7 +202,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.B
             AfterUpdate();
         }
 
-        private Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.Backends.Backend.BackendScopeNode MakeNewServerNode(BalancerBackendsGet.JsonBackend backend, int imageId)
+        private BackendScopeNode MakeNewServerNode(BalancerBackendsGet.JsonBackend backend, int imageId)
         {
             log.Trace();
 
@@ -217,8 +218,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.B
             // updates its node.
             serverData.Offline += (o, args) => { Refresh(); };
 
-            Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.Backends.Backend.BackendScopeNode node
-                = new Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.Backends.Backend.BackendScopeNode(serverData,imageId);
+            BackendScopeNode node = new BackendScopeNode(serverData, imageId);
 
             node.Update(backend);
             // The id is kept as the Tag so later refreshes can find this node again.
@@ -232,7 +232,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.B
             log.Trace();
 
             // The foreach cast assumes every child is a BackendScopeNode.
-            foreach (Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.Backends.Backend.BackendScopeNode node in Children)
+            foreach (BackendScopeNode node in Children)
             {
                 node.UpdatedTag = false;
             }
@@ -246,7 +246,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.B
             for (int i = Children.Count - 1; i >= 0; i--)
             {
                 // remove nodes which were not updated
-                if (!((Children[i] as Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.LoadBalancer.Backends.Backend.BackendScopeNode).UpdatedTag))
+                if (!((Children[i] as BackendScopeNode).UpdatedTag))
                 {
                     Children.RemoveAt(i);
                 }

@@ -1,5 +1,6 @@
 using log4net;
 using Microsoft.ManagementConsole;
+using Welravo.JalreTec.ManagementConsole.RestApi;
 using Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Log;
 using System.Reflection;
 
@@ -89,7 +90,7 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.CppServer.Monitor.Levels
             }
         }
 
-        private void OnLogMonitorLevelPutReceived(object sender, Welravo.JalreTec.ManagementConsole.RestApi.RestApiEventArgs e)
+        private void OnLogMonitorLevelPutReceived(object sender, RestApiEventArgs e)
         {
             log.Trace();
             if (viewControl != null)
