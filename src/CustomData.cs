@@ -127,7 +127,7 @@ namespace Welravo.JalreTec.ManagementConsole {
         /// </summary>
         /// <param name="data">the version data to check</param>
         private static void CheckVersion( JsonCustomData data ) {
-            if( data.Version != 2 ) {
+            if( data.Version != JsonCustomData.CurrentVersion ) {
                 log.Debug( "Deserialization: Different version" );
             } else {
                 // Assumes ServerList is present when the version matches.

@@ -10,10 +10,9 @@ namespace Welravo.JalreTec.ManagementConsole.ScopeNodes.Root.Discover
         // Gets the current TCP connections.
         public static IList<TcpRow> GetAllTCPConnections()
         {
-            // 2 is the Winsock address family AF_INET, so this call returns only IPv4 rows.
-            List<TcpRow> tTable = GetTCPConnections<IpHelperApi.MIB_TCPROW_OWNER_PID, IpHelperApi.MIB_TCPTABLE_OWNER_PID>(2);      // Retrieve IPv4 connections
-            // 23 is AF_INET6; the IPv6 rows are appended after the IPv4 ones in the same list.
-            tTable.AddRange(GetTCPConnections<IpHelperApi.MIB_TCP6ROW_OWNER_PID, IpHelperApi.MIB_TCP6TABLE_OWNER_PID>(23));           // Retrieve IPv6 connections
+            List<TcpRow> tTable = GetTCPConnections<IpHelperApi.MIB_TCPROW_OWNER_PID, IpHelperApi.MIB_TCPTABLE_OWNER_PID>(IpHelperApi.AF_INET);      // Retrieve IPv4 connections
+            // The IPv6 rows are appended after the IPv4 ones in the same list.
+            tTable.AddRange(GetTCPConnections<IpHelperApi.MIB_TCP6ROW_OWNER_PID, IpHelperApi.MIB_TCP6TABLE_OWNER_PID>(IpHelperApi.AF_INET6));           // Retrieve IPv6 connections
             return tTable;
         }
 
