@@ -13,7 +13,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Balancer
 
         public JsonResponse DeserializeResponse()
         {
-            return base.DeserializeResponseAsJson<JsonResponse>();
+            return DeserializeResponseAsJson<JsonResponse>();
         }
 
         /// <summary>

@@ -20,11 +20,11 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Log
         //
         // Deserialise the response.
         //
-        public LogTipStatusGet.JsonResponse DeserializeResponse()
+        public JsonResponse DeserializeResponse()
         {
             // The response body is parsed as JSON into JsonResponse, so the field names below must
             // match the server's JSON keys.
-            return DeserializeResponseAsJson<LogTipStatusGet.JsonResponse>();
+            return DeserializeResponseAsJson<JsonResponse>();
         }
 
         //
@@ -49,7 +49,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Log
             /// Stays null if the response has no sessions key, so callers must check before
             /// iterating.
             /// </summary>
-            public LogTipStatusGet.JsonSession[] sessions;
+            public JsonSession[] sessions;
 
             /// <summary>
             /// Defaults to empty rather than null when the key is absent from the response.

@@ -12,7 +12,7 @@ namespace Welravo.JalreTec.ManagementConsole.RestApi.CppServer.Sessions
 
         public JsonResponse DeserializeResponse()
         {
-            return this.DeserializeResponseAsJson<JsonResponse>();
+            return DeserializeResponseAsJson<JsonResponse>();
         }
 
         // JSON response types.
